@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Nfc;
+using Android.Nfc.Tech;
+using AquaMaster.Core.Communication.DOAP;
+using AquaMaster.Core.EventLogger;
+using AquaMaster.Core.EventLogger.Messages;
+using AquaMaster.Core.Events.Logic;
+using AquaMaster.Core.Services;
+using AquaMaster.Core.Services.DevicesRepository;
+using MvvmCross.Plugins.Messenger;
+
+namespace AqmAppsCommon.Droid
+{
+    /// <summary>
+    /// Queues outgoing frames for the connected NFC tag, exchanges them over IsoDep, and decodes
+    /// and logs each reply.
+    /// </summary>
+    public class NfcDroidCommunicator
+    {
+        private readonly IDeviceRepository _deviceRepository;
+        private readonly IEventLogger _eventLogger;
+        private readonly IMvxMessenger _messenger;
+
+        public NfcDroidCommunicator(IDeviceRepository deviceRepository, IEventLogger eventLogger, IMvxMessenger messenger)
+        {
+            _deviceRepository = deviceRepository;
+            _eventLogger = eventLogger;
+            _messenger = messenger;
+            _toSend = new ConcurrentQueue<NfcMessage>();
+            _recieved = new ConcurrentQueue<NfcMessage>();
+        }
+
+        /// <summary>
+        /// Static, so every instance shares the most recently connected tag, and IsConnected
+        /// reflects that tag.
+        /// </summary>
+        private static IsoDep IsoDep { get; set; }
+
+        private static Tag Tag { get; set; }
+
+        public static bool IsConnected => IsoDep?.IsConnected ?? false;
+
+        public void InitCommunication(Tag tag)
+        {
+            Tag = tag;
+            IsoDep = IsoDep.Get(tag);
+            IsoDep.Connect();
+            _toSend.Clear();
+            _recieved.Clear();
+            InitializedSuccessfuly = false;
+            // Feed starts only after Init has finished. Both queues are cleared first so frames
+            // from an earlier tag are not sent to the new one.
+            Task.Run(() => Init()).ContinueWith(e => Feed()).ConfigureAwait(false);
+        }
+
+        public bool InitializedSuccessfuly { get; set; }
+
+        private async void Init()
+        {
+        }
+
+        private async void Feed()
+        {
+            // The loop ends once the tag disconnects or InitializedSuccessfuly is cleared. The
+            // IsoDep is then disposed.
+            while (IsConnected && InitializedSuccessfuly)
+            {
+                if (_toSend.Any())
+                {
+                    NfcMessage nfcMessage;
+                    if (_toSend.TryDequeue(out nfcMessage))
+                    {
+                        // Each frame carries its own response timeout, so the timeout is set again
+                        // before every exchange.
+                        IsoDep.SetTimeout(nfcMessage.Timeout);
+                        var recievedData = IsoDep.Transceive(nfcMessage.NfcContents.ToRawBytes());
+                        ParseValue(recievedData);
+                    }
+                }
+                else
+                {
+                    await Task.Delay(50);
+                }
+            }
+
+            try
+            {
+                // Errors while disposing are swallowed so that a tag already gone does not throw.
+                IsoDep.Dispose();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public bool Initializing { get; set; }
+
+        private bool ParseValue(byte[] data)
+        {
+            if (data != null && data != null && data.Any())
+            {
+                // The reply is first decoded with a blank 16-byte key only to read the device id,
+                // which is needed to look up the stored password.
+                var deviceId = new NfcContents(data, new byte[16]).DeviceId.ToString();
+                var o = _deviceRepository.GetAll().SingleOrDefault(e => e.DeviceId == deviceId);
+                // Unknown devices, and known ones whose PasswordType is Normal, are decoded with
+                // the master password.
+                var password = o != null ? o.Password : Settings.MasterPassword;
+                if (o != null)
+                    if (o.PasswordType == AquaMaster.Core.Helpers.PasswordType.Normal)
+                        password = Settings.MasterPassword;
+                var contents =
+                    new NfcContents(data, password.Length == 16 ? password : new byte[16]);
+                // Replies whose originator is not 'D' are dropped unlogged.
+                if (contents.Originator != 'D') return true;
+
+                _eventLogger.Log(new NfcContentsMessage(contents));
+                if (contents.CrcMismatch)
+                {
+                    if (o == null)
+                        _messenger.Publish(new DeviceArrivedEvent(this, deviceId, "AquaMaster4", null));
+                    if (Settings.UseFactoryResetOperations)
+                    {
+                        // The undecodable reply is handed to Read() for factory-reset handling,
+                        // and no wrong-password event is raised.
+                        _recieved.Enqueue(new NfcMessage {NfcContents = contents});
+                        return false;
+                    }
+
+                    _eventLogger.Log(new StringMessage("!!! Incorrect Password !!!"));
+                    _messenger.Publish(new WrongPasswordEvent(this));
+                }
+            }
+
+            return false;
+        }
+
+        public void SetTimeout(int mills)
+        {
+            IsoDep.SetTimeout(mills);
+        }
+
+        public async Task<NfcContents> Read()
+        {
+            NfcMessage m;
+            while (!_recieved.TryDequeue(out m)) await Task.Delay(10);
+            return m.NfcContents;
+        }
+
+        public void Write(NfcContents contents, int responseTimeout = 500)
+        {
+            _toSend.Enqueue(new NfcMessage {NfcContents = contents, Timeout = responseTimeout});
+        }
+
+        private class NfcMessage
+        {
+            public NfcContents NfcContents { get; set; }
+            public int Timeout { get; set; }
+        }
+
+        private readonly ConcurrentQueue<NfcMessage> _recieved;
+
+        private readonly ConcurrentQueue<NfcMessage> _toSend;
+    }
+}
