@@ -2,12 +2,15 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading.Tasks;
+using Android.App;
 using Android.Nfc;
 using Android.Nfc.Tech;
 using AquaMaster.Core.Communication.DOAP;
+using AquaMaster.Core.Communication.Infrastructure;
 using AquaMaster.Core.EventLogger;
 using AquaMaster.Core.EventLogger.Messages;
 using AquaMaster.Core.Events.Logic;
+using AquaMaster.Core.Events.NFC;
 using AquaMaster.Core.Services;
 using AquaMaster.Core.Services.DevicesRepository;
 using MvvmCross.Plugins.Messenger;
@@ -16,19 +19,23 @@ namespace AqmAppsCommon.Droid
 {
     /// <summary>
     /// Queues outgoing frames for the connected NFC tag, exchanges them over IsoDep, and decodes
-    /// and logs each reply.
+    /// and logs each reply; good replies and faults go to the dispatcher as NfcData.
     /// </summary>
-    public class NfcDroidCommunicator
+    public class NfcDroidCommunicator : INfcCommunicator
     {
         private readonly IDeviceRepository _deviceRepository;
         private readonly IEventLogger _eventLogger;
         private readonly IMvxMessenger _messenger;
+        private readonly INfcDataDispatcher _dispatcher;
+        private NfcAdapter _adapter;
+        private NfcMessage _lastMessage;
 
-        public NfcDroidCommunicator(IDeviceRepository deviceRepository, IEventLogger eventLogger, IMvxMessenger messenger)
+        public NfcDroidCommunicator(IDeviceRepository deviceRepository, IEventLogger eventLogger, IMvxMessenger messenger, INfcDataDispatcher dispatcher)
         {
             _deviceRepository = deviceRepository;
             _eventLogger = eventLogger;
             _messenger = messenger;
+            _dispatcher = dispatcher;
             _toSend = new ConcurrentQueue<NfcMessage>();
             _recieved = new ConcurrentQueue<NfcMessage>();
         }
@@ -43,6 +50,13 @@ namespace AqmAppsCommon.Droid
 
         public static bool IsConnected => IsoDep?.IsConnected ?? false;
 
+        public bool IsAvailable => _adapter != null;
+
+        public void Initialize()
+        {
+            _adapter = NfcAdapter.GetDefaultAdapter(Application.Context);
+        }
+
         public void InitCommunication(Tag tag)
         {
             Tag = tag;
@@ -50,7 +64,9 @@ namespace AqmAppsCommon.Droid
             IsoDep.Connect();
             _toSend.Clear();
             _recieved.Clear();
+            _lastMessage = null;
             InitializedSuccessfuly = false;
+            _messenger.Publish(new NfcConnectionStateEvent(this, true));
             // Feed starts only after Init has finished. Both queues are cleared first so frames
             // from an earlier tag are not sent to the new one.
             Task.Run(() => Init()).ContinueWith(e => Feed()).ConfigureAwait(false);
@@ -58,8 +74,30 @@ namespace AqmAppsCommon.Droid
 
         public bool InitializedSuccessfuly { get; set; }
 
+        /// <summary>
+        /// The first exchange asks for the zero block, which names the device that every later
+        /// request is addressed to.
+        /// </summary>
         private async void Init()
         {
+            byte[] zeroBlock;
+            try
+            {
+                IsoDep.SetTimeout(NfcSettings.Timeout);
+                // Nothing is known of the device yet: block 0 without frames, blank id and key.
+                var header = new Record1(Record1.ORIGINATOR_PHONE, 0, 0, new byte[16]);
+                var request = new NfcContents(header, new Record2(header, 0, 0), new byte[16]);
+                zeroBlock = IsoDep.Transceive(request.ToRawBytes());
+            }
+            catch (Exception e)
+            {
+                Fault(e);
+                return;
+            }
+
+            InitializedSuccessfuly = true;
+            _messenger.Publish(new InitialDataReceivedEvent(this));
+            ParseValue(zeroBlock);
         }
 
         private async void Feed()
@@ -75,8 +113,18 @@ namespace AqmAppsCommon.Droid
                     {
                         // Each frame carries its own response timeout, so the timeout is set again
                         // before every exchange.
-                        IsoDep.SetTimeout(nfcMessage.Timeout);
-                        var recievedData = IsoDep.Transceive(nfcMessage.NfcContents.ToRawBytes());
+                        byte[] recievedData;
+                        try
+                        {
+                            IsoDep.SetTimeout(nfcMessage.Timeout);
+                            recievedData = IsoDep.Transceive(nfcMessage.NfcContents.ToRawBytes());
+                        }
+                        catch (Exception e)
+                        {
+                            Fault(e);
+                            continue;
+                        }
+
                         ParseValue(recievedData);
                     }
                 }
@@ -94,6 +142,22 @@ namespace AqmAppsCommon.Droid
             catch (Exception)
             {
             }
+
+            _messenger.Publish(new NfcConnectionStateEvent(this, false));
+        }
+
+        /// <summary>
+        /// A lost tag or a reply that did not come in time reaches the current state as a fault.
+        /// </summary>
+        private void Fault(Exception e)
+        {
+            _eventLogger.Log(new StringMessage("!!! " + e.Message + " !!!"));
+            _dispatcher.Dispatch(new NfcData
+            {
+                FaultType = e is TagLostException ? NfcFaultType.TagLost
+                    : e is Java.IO.IOException ? NfcFaultType.Timeout
+                    : NfcFaultType.TransceiveFailed
+            });
         }
 
         public bool Initializing { get; set; }
@@ -106,11 +170,11 @@ namespace AqmAppsCommon.Droid
                 // which is needed to look up the stored password.
                 var deviceId = new NfcContents(data, new byte[16]).DeviceId.ToString();
                 var o = _deviceRepository.GetAll().SingleOrDefault(e => e.DeviceId == deviceId);
-                // Unknown devices, and known ones whose PasswordType is Normal, are decoded with
-                // the master password.
+                // Unknown devices, and known ones without a user password, are decoded with the
+                // master password.
                 var password = o != null ? o.Password : Settings.MasterPassword;
                 if (o != null)
-                    if (o.PasswordType == AquaMaster.Core.Helpers.PasswordType.Normal)
+                    if (o.PasswordType != AquaMaster.Core.Helpers.PasswordType.UserPassword)
                         password = Settings.MasterPassword;
                 var contents =
                     new NfcContents(data, password.Length == 16 ? password : new byte[16]);
@@ -133,6 +197,10 @@ namespace AqmAppsCommon.Droid
                     _eventLogger.Log(new StringMessage("!!! Incorrect Password !!!"));
                     _messenger.Publish(new WrongPasswordEvent(this));
                 }
+                else
+                {
+                    _dispatcher.Dispatch(new NfcData { Contents = contents });
+                }
             }
 
             return false;
@@ -150,9 +218,26 @@ namespace AqmAppsCommon.Droid
             return m.NfcContents;
         }
 
+        public void Write(NfcContents contents)
+        {
+            Write(contents, NfcSettings.Timeout);
+        }
+
+        /// <summary>
+        /// Holds the message until RequestDispatch sends it; it stays held, so a retry resends it.
+        /// </summary>
         public void Write(NfcContents contents, int responseTimeout = 500)
         {
-            _toSend.Enqueue(new NfcMessage {NfcContents = contents, Timeout = responseTimeout});
+            _lastMessage = new NfcMessage {NfcContents = contents, Timeout = responseTimeout};
+        }
+
+        public void RequestDispatch()
+        {
+            var message = _lastMessage;
+            if (message != null)
+            {
+                _toSend.Enqueue(message);
+            }
         }
 
         private class NfcMessage

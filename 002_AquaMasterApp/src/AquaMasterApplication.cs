@@ -4,9 +4,7 @@ using MvvmCross.Platform;
 using MvvmCross.Platform.Platform;
 using AquaMaster.App.Logic.Presentation;
 using Autofac;
-using AquaMaster.App.Logic.Presentation.Grouped;
 using AquaMaster.Core.Communication.Infrastructure;
-using AquaMaster.Strings;
 
 namespace AquaMaster.App {
 	/// <summary>

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using AquaMaster.Core.Logger;
-using AquaMaster.App.Visuals.ListItems.Common;
 using AquaMaster.App.POs;
 using AquaMaster.App.POs.SeriesRecord;
 

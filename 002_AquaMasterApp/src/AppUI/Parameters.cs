@@ -22,6 +22,7 @@ namespace AquaMaster.App.AppUI
         /// </summary>
         public static object TryPrase(string destinationType, string value)
         {
+            destinationType = global::AquaMaster.Core.AmDevice.Definition.AquaMaster.ValueDataTypeMap.ToValidatorType(destinationType);
             if (destinationType == ValueDataType.Bool.ToString())
                 return value;
             if (destinationType == ValueDataType.Byte.ToString())

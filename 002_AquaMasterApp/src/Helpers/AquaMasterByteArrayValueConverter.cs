@@ -27,6 +27,8 @@ namespace AquaMaster.App.Helpers
         {
             try
             {
+                // The DDF's type names are compared in the converter's own vocabulary.
+                dataType = AquaMaster.ValueDataTypeMap.ToAmDataType(dataType);
                 // Null or empty input gives an empty string before any type check.
                 if (byteVal == null || byteVal.Length < 1)
                 {
@@ -122,6 +124,7 @@ namespace AquaMaster.App.Helpers
 
             try
             {
+                dataType = AquaMaster.ValueDataTypeMap.ToAmDataType(dataType);
                 if (dataType == AquaMaster.valueDataType.AmDataTypeFloat.ToString())
                 {
                     // Convert uses the current culture, so the decimal separator must match the

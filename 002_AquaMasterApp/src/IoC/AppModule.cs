@@ -9,8 +9,8 @@ using AquaMaster.App.Services.Language;
 using AquaMaster.App.Services.ConfigTemplateRepository;
 using AquaMaster.Core.Communication.Infrastructure;
 using AquaMaster.Core.Services;
-using AquaMaster.Core.Services.History;
 using AquaMaster.Core.Services.Language;
+using AquaMaster.Core.Services.LoggerService;
 using Autofac;
 using MvvmCross.Core.ViewModels;
 
@@ -39,6 +39,7 @@ namespace AquaMaster.App.IoC
             builder.RegisterType<NfcDataDispatcher>().As<INfcDataDispatcher>().SingleInstance();
             builder.RegisterType<DeviceEventsDealer>().SingleInstance();
             builder.RegisterType<ConfigTemplateRepository>().As<IConfigTemplateRepository>().SingleInstance();
+            builder.RegisterType<LoggerService>().As<ILoggerService>().SingleInstance();
 
             // Communication contexts get a fresh instance per resolve, so each operation starts
             // from clean state.

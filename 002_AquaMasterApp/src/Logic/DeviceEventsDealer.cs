@@ -62,7 +62,7 @@ namespace AquaMaster.App.Logic
             // SingleOrDefault throws if more than one edited value shares the same index pair.
             var valueToChange = currentValues.SingleOrDefault(v => v.DataObjectIndex == changedValue.DataObjectIndex && v.SubSysIndex == changedValue.SubSysIndex);
 
-            if (changedValue.EventType == ConfigValueChangedEventType.Removed)
+            if (changedValue.EventType == ConfigValueChangedEventType.Removed || changedValue.EventType == ConfigValueChangedEventType.Cleared)
              {
                     if (valueToChange != null)
                     {

@@ -6,8 +6,17 @@ namespace AquaMaster.App.Logic
 
     public static class PageExtensions
     {
+        /// <summary>
+        /// Goes back to the side menu page at the root of the stack and shows its detail, the
+        /// shell, with the menu closed.
+        /// </summary>
         public static async void GoToShell(this Page page)
         {
+            await page.Navigation.PopToRootAsync();
+            if (page.Navigation.NavigationStack.FirstOrDefault() is SideMenuPage sideMenu)
+            {
+                sideMenu.IsPresented = false;
+            }
         }
 
         /// <summary>

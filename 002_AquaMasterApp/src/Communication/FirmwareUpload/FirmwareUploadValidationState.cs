@@ -24,7 +24,12 @@ namespace AquaMaster.App.Communication.FirmwareUpload
             {
                 var rc = FirmwareUploadFrameBuilder.FirmwareUploadApplyAndRestartContents(Context);
                 Context.Communicator.Write(rc);
+                Context.Communicator.RequestDispatch();
                 _messenger.Publish(new FirmwareUploadFinishedEvent(this));
+            }
+            else
+            {
+                _messenger.Publish(new FirmwareUploadFinishedEvent(this, false));
             }
             // The dispatcher is reset whether validation passed or failed.
             Context.Dispatcher.Reset(true);

@@ -33,9 +33,9 @@ namespace AquaMaster.App.Communication.FirmwareUpload
                         //trim CRC check since the firmware can be larger than 255 blocks and raises the 0x06 error on block number
 
                     var nc = FirmwareUploadFrameBuilder.FirmwareUploadPacketContents(Context);
-                    // More than one frame is required here, so a file that fits in a single chunk
-                    // goes straight to validation.
-                    if (nc.DoapFrames.Length > 1)
+                    // A file that fits in a single chunk is sent as one packet too; only an empty
+                    // file goes straight to validation.
+                    if (nc.DoapFrames.Length > 0)
                     {
                         Context.CurrentBlock++;
                         Context.Communicator.Write(nc);
@@ -45,6 +45,7 @@ namespace AquaMaster.App.Communication.FirmwareUpload
                     {
                         Context.UploadFinished = true;
                         Context.Communicator.Write(FirmwareUploadFrameBuilder.FirmwareUploadEndValidationContents(Context));
+                        Context.GotoState(new FirmwareUploadValidationState(Context, _messenger));
                     }
                 }
                 else

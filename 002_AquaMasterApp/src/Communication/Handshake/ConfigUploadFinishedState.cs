@@ -43,7 +43,10 @@ namespace AquaMaster.App.Communication.Handshake
             // Errors is empty when every setting was saved.
             _messenger.Publish(new ConfigSentEvent(this) { Errors = failedFrames });
 
-            Context.GotoState(new CollectNextFrameState(ctx, _messenger));
+            // A device with a single block answers the next request with its last block.
+            Context.GotoState(ctx.CurrentBlock >= ctx.TotalBlocksAvailable
+                ? (CommunicationStateBase)new FinalState(ctx, _messenger)
+                : new CollectNextFrameState(ctx, _messenger));
             NfcContents nextBlockRequestContents = HandshakeFrameBuilder.CreateNextBlockRequest(ctx);
             Context.Communicator.Write(nextBlockRequestContents);
             Context.Communicator.RequestDispatch();

@@ -42,7 +42,8 @@ namespace AquaMaster.App.Communication.Handshake
                 Context.CollectedFrames.AddRange(data.Contents.DoapFrames);
             }
 
-            if (Context.CollectedBlocks.Count != Context.TotalBlocksAvailable)
+            // The zero block (number 0) is not one of the TotalBlocksAvailable data blocks.
+            if (Context.CollectedBlocks.Count(b => b != 0) != Context.TotalBlocksAvailable)
             {
                 throw new Exception("App.Error.IncompleteData".Translate());
             }

@@ -58,6 +58,7 @@ namespace AquaMaster.App.Communication.Handshake
                     // When such values exist the dispatcher is reset and the state is not changed,
                     // so ConfigUploadFinishedState is never entered on this path.
                     Context.Communicator.Write(configRequest);
+                    Context.Communicator.RequestDispatch();
                     Context.Dispatcher.Reset(true);
 
                     _messenger.Publish(new ConfigSentEvent(this) { ClearOnlyNotExpectingResponse = true });

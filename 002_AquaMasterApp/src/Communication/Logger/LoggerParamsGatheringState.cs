@@ -46,8 +46,8 @@ namespace AquaMaster.App.Communication.Logger
             _messenger.Publish(new ProgressBarForPacketsChangedEvent(this, 0, 1, false));
             var nc = LoggerFrameBuilder.GetLoggerInterval(Context);
             Context.Communicator.Write(nc);
-            Context.Communicator.RequestDispatch();
             Context.GotoState(new LoggerGatheringIntervalState(Context, _messenger, _request));
+            Context.Communicator.RequestDispatch();
         }
     }
 }

@@ -30,8 +30,8 @@ namespace AquaMaster.App.Communication.Logger
             NfcSettings._makeLongRunning();
             NfcContents nc = LoggerFrameBuilder.GetNextRecordContents(Context, _request);
             Context.Communicator.Write(nc);
-            Context.Communicator.RequestDispatch();
             Context.GotoState(new LoggerRetriveDataState(Context, _messenger, _request));
+            Context.Communicator.RequestDispatch();
         }
 
         public LoggerSettingTimeRangeState(LoggerContext context, IMvxMessenger messenger, LoggerRetrivalRequest request) : base(context, messenger)

@@ -128,8 +128,7 @@ namespace AquaMaster.App.Logic.Presentation
         {
             var r = await DisplayAlertDialog(new DisplayMultiChoiceAlertArgs("Nfc Data", "Save to device or send via email ?", "Send via email", "Save on device"));
 
-            // The dialog result is true for the first option, "Send via email", yet true saves a
-            // file here; the branches follow the bool, not the label order.
+            // The dialog result is true for the accept option, "Save on device".
             if (r)
             {
                 // File name carries the local time to the minute, e.g. NfcDump_05_03_24_14_07.txt;
@@ -204,7 +203,7 @@ namespace AquaMaster.App.Logic.Presentation
 
         private void EditDeviceAction(AmDeviceInfo deviceInfo)
         {
-            ShowViewModel<AddEditInstrumentViewModel>(new b<Guid>(deviceInfo.Id));
+            ShowViewModel<AddEditInstrumentViewModel>(new { deviceId = deviceInfo.Id });
             _messenger.Publish(new HideSideDrawerEvent(this));
         }
 

@@ -73,9 +73,9 @@ namespace AquaMaster.App.Logic.Presentation
         public override void OnViewDisappearing()
         {
 
-            // Leaving without a valid four-character PIN publishes an empty PIN; this also runs
-            // after a successful save or back navigation, when it can publish a second event.
-            if (string.IsNullOrEmpty(PinCode) || PinCode.Length != 4)
+            // Leaving without a valid four-character PIN and with no stored PIN publishes an
+            // empty PIN; a back navigation with a stored PIN has reported that PIN already.
+            if ((string.IsNullOrEmpty(PinCode) || PinCode.Length != 4) && string.IsNullOrEmpty(Settings.PinCode))
             {
                 _messenger.Publish(new PinSetEvent(this, string.Empty));
             }

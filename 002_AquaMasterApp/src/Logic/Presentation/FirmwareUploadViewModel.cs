@@ -168,7 +168,9 @@ namespace AquaMaster.App.Logic.Presentation
             Device.BeginInvokeOnMainThread(() =>
             {
                 ButtonLabel = "Label.Common.Start".Translate();
-                StatusMessage = "App.FirmwareDownload.FinishedMessage".Translate();
+                StatusMessage = s.Success
+                    ? "App.FirmwareDownload.FinishedMessage".Translate()
+                    : "App.FirmwareDownload.FailedMessage".Translate();
                 IsStopped = true;
                 BtnCloseLabel = "Label.Common.Close".Translate();
             });

@@ -192,7 +192,7 @@ namespace AquaMaster.App.Logic.Presentation
             return LoggerViewModel.GetDateTime(endDateValue);
         }
 
-        private static DateTime GetDateTime(AmDevice.DeviceValue startDate)
+        private static DateTime GetDateTime(AquaMaster.Core.AmDevice.DeviceValue startDate)
         {
             // The stored value is seconds since 1970-01-01 UTC as an unsigned 32-bit number, so
             // the result is always a UTC DateTime.
@@ -724,6 +724,8 @@ namespace AquaMaster.App.Logic.Presentation
                     todayStr = today.ToString("yyyy-MM-dd");
                 }
                 
+                // A copy stays in the store, where the logger files screen lists it for a later mail.
+                MvvmCross.Platform.Mvx.Resolve<IPersistentStore>().WriteToFile($"{"Logger data"} - <{_device.AmDevice.CurrentDeviceInfo.DeviceTag}_{todayStr}>.csv", Encoding.UTF8.GetBytes(generatedData.ToString()));
                 await _mailService.ComposeEmail(string.Empty,
                     string.Empty, 
                     $"{"Share.LoggerTitle".Translate()} - <{_device.AmDevice.CurrentDeviceInfo.DeviceTag}_{todayStr}>",

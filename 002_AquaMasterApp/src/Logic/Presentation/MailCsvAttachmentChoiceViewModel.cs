@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using AquaMaster.App.Logic.Parts;
+using AquaMaster.Core.Extensions;
 using AquaMaster.Core.Services;
 using AquaMaster.Core.Infrastructure;
 using MvvmCross.Core.ViewModels;
@@ -27,7 +28,7 @@ namespace AquaMaster.App.Logic.Presentation
         {
             _persistentStore = persistentStore;
             Hpvm = hpvm;
-            Hpvm.Title = "Logger data list:";
+            Hpvm.Title = "Label.LoggerCsvFiles".Translate();
             Hpvm.TitleImage = TitleImage;
 
             CsvList = new ObservableCollection<FileNamePath>();
@@ -43,7 +44,7 @@ namespace AquaMaster.App.Logic.Presentation
                 .Select(fileNamePath => new EmailAttachment
                 {
                     FileName = fileNamePath.FileName,
-                    Content = _persistentStore.ReadFile(fileNamePath.FilePath).Result.Split(),
+                    Content = new[] { _persistentStore.ReadFile(fileNamePath.FilePath).Result },
                     ContentType = "text"
                 })
                 .ToList();
@@ -52,8 +53,8 @@ namespace AquaMaster.App.Logic.Presentation
                 .ComposeEmail(
                     string.Empty,
                     string.Empty,
-                    "AquaMaster4 - Logger Data",
-                    "Lorem ipsum dolor sit amet, consectetur adipiscing elit, sed do eiusmod tempor incididunt ut labore et dolore magna aliqua. Ut enim ad minim veniam, quis nostrud exercitation ullamco laboris nisi ut aliquip ex ea commodo consequat. Duis aute irure dolor in reprehenderit in voluptate velit esse cillum dolore eu fugiat nulla pariatur. Excepteur sint occaecat cupidatat non proident, sunt in culpa qui officia deserunt mollit anim id est laborum.",
+                    "Share.LoggerTitle".Translate(),
+                    "Share.LoggerMessage".Translate(),
                     false,
                     attachments);
         }
@@ -97,7 +98,7 @@ namespace AquaMaster.App.Logic.Presentation
         {
             CsvList.Clear();
 
-            foreach (string fn in _persistentStore.ListAllFiles("*.csv"))
+            foreach (string fn in _persistentStore.ListAllFiles("*.csv") ?? new string[0])
             {
                 CsvList.Add(new FileNamePath { FilePath = fn, FileName = Path.GetFileName(fn), Selected = false });
             }

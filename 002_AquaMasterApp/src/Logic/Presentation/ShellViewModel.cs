@@ -183,6 +183,11 @@ namespace AquaMaster.App.Logic.Presentation
 
         public ObservableCollection<ShellItemDefinition> ShellItems { get; }
 
+        /// <summary>
+        /// The tab bar shows when there is more than one tab to switch to.
+        /// </summary>
+        public bool ShowTopMenu => ShellItems.Count > 1;
+
         public ShellItemDefinition SelectedShellItem
         {
             get => _selectedShellItem;
@@ -213,16 +218,16 @@ namespace AquaMaster.App.Logic.Presentation
                     // only when a current device has edited config values.
                     switch (value.Header)
                     {
-                        case "PV":
+                        case "Process Values":
                             Gpvm.ShowMenuControlVisible = true;
                             Gpvm.ScanControlVisible = false;
                             break;
-                        case "CONF":
+                        case "Configuration":
                             Gpvm.ShowMenuControlVisible = true;
                             Gpvm.ScanControlVisible = _currentDevice != null && _currentDevice.AmDevice != null
                                                       && _currentDevice.AmDevice.EditedConfigValues.Any();
                             break;
-                        case "DIAG":
+                        case "Diagnostics":
                             Gpvm.ShowMenuControlVisible = true;
                             Gpvm.ScanControlVisible = false;
                             break;

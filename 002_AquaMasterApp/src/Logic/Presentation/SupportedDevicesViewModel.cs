@@ -29,7 +29,7 @@ namespace AquaMaster.App.Logic.Presentation
         private bool _canDelete;
 
         private MvxSubscriptionToken _ddfChangedToken;
-        private DeviceDefinition _selectedDevice;
+        private DeviceDefinitionPO _selectedDevice;
         private MvxSubscriptionToken _wrongFileExtensionToken;
 
         public SupportedDevicesViewModel(HeaderPartViewModel hpvm, IDDFDevicesService ddfDeviceService,
@@ -67,7 +67,7 @@ namespace AquaMaster.App.Logic.Presentation
             set => SetProperty(ref _canDelete, value);
         }
 
-        public DeviceDefinition SelectedDevice
+        public DeviceDefinitionPO SelectedDevice
         {
             get => _selectedDevice;
             set => SetProperty(ref _selectedDevice, value);
@@ -136,7 +136,7 @@ namespace AquaMaster.App.Logic.Presentation
             base.OnViewAppearing();
             if (_wrongFileExtensionToken != null)
             {
-                _messenger.Unsubscribe<FirmwareFileSelectedEvent>(_wrongFileExtensionToken);
+                _messenger.Unsubscribe<WrongFileSelectedEvent>(_wrongFileExtensionToken);
             }
         }
 

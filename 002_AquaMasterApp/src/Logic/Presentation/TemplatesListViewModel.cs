@@ -82,10 +82,4 @@ namespace AquaMaster.App.Logic.Presentation
             }
         }
     }
-
-    public class ConfigTemplateDto
-    {
-        public string TemplateName { get; set; }
-        public Guid Id { get; set; }
-    }
 }

@@ -2,7 +2,6 @@ using AquaMaster.Core;
 using Xamarin.Forms;
 using AquaMaster.Core.Logger;
 using Xamarin.Forms.Xaml;
-using AquaMaster.App.Droid;
 using AquaMaster.App.Adapters;
 using System.Linq;
 using AquaMaster.Core.Extensions;

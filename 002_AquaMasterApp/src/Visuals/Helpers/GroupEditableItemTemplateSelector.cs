@@ -11,6 +11,13 @@ namespace AquaMaster.App.Visuals.Helpers {
                 return null;
             }
 
+            // Device times are edited with the date-time control.
+            if (global::AquaMaster.Core.AmDevice.Definition.AquaMaster.ValueDataTypeMap.ToAmDataType(vm.Value.DataType)
+                == global::AquaMaster.Core.AmDevice.Definition.AquaMaster.valueDataType.AmDataTypeAbsTimeInSeconds.ToString())
+            {
+                return (DataTemplate)Application.Current.Resources["DateTimeConfigItemTemplate"];
+            }
+
             // Values with an enum table get a picker of options; all others get free text editing.
             if (!string.IsNullOrEmpty(vm.Value.EnumTableName))
             {

@@ -1,0 +1,37 @@
+using AquaMaster.Core.Communication.Infrastructure;
+using AquaMaster.Core.Services.CurrentDevice;
+using AquaMaster.Core.Services.LoggerService;
+using Autofac;
+using MvvmCross.Plugins.Messenger;
+
+namespace AquaMaster.App.Communication.Logger
+{
+    /// <summary>
+    /// The app's logger service: a read-out or a clear switches the dispatcher to the logger
+    /// contexts, so the next tag contact runs them.
+    /// </summary>
+    public class LoggerService : AbstractLoggerService
+    {
+        private readonly INfcDataDispatcher _dispatcher;
+        private readonly ILifetimeScope _scope;
+
+        public LoggerService(INfcDataDispatcher dispatcher, ILifetimeScope scope, IMvxMessenger messenger, ICurrentDevice currentDevice)
+            : base(messenger, currentDevice)
+        {
+            _dispatcher = dispatcher;
+            _scope = scope;
+        }
+
+        public override void RequestLoggerReadOut()
+        {
+            // The context is made now, so its first state is subscribed before the request is
+            // published.
+            _dispatcher.SetContext(_scope.Resolve<LoggerContext>());
+        }
+
+        public override void ResetLogger()
+        {
+            _dispatcher.SetContext(_scope.Resolve<ClearLoggerContext>());
+        }
+    }
+}

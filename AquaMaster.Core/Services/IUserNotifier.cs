@@ -1,0 +1,7 @@
+namespace AquaMaster.Core.Services
+{
+    public interface IUserNotifier
+    {
+        void ShowMessage(string msg);
+    }
+}

@@ -1,0 +1,7 @@
+namespace AquaMaster.Core.Services
+{
+    public interface IVibrator
+    {
+        void Vibrate(int milliseconds);
+    }
+}

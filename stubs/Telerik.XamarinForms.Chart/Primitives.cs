@@ -1,0 +1,10 @@
+// Stands in for Telerik's Xamarin.Forms primitives (Telerik.XamarinForms.Primitives), kept in the chart's assembly:
+// the formatter contract the chart's label formatters fulfil.
+namespace Telerik.XamarinForms.Primitives
+{
+    /// <summary>Turns a value into the text shown for it.</summary>
+    public interface IContentFormatter
+    {
+        string FormatValue(object value);
+    }
+}
