@@ -15,9 +15,13 @@ namespace AndroidHost
 {
     internal static class Program
     {
-        private static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
+        // Longer than the 300 ms the terms and About pages wait before they load their text.
+        private static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(600);
+        // A view model waiting for a device's pages polls every 100 ms and never lets the main thread go quiet.
+        private static readonly TimeSpan Limit = TimeSpan.FromSeconds(5);
         private static MainActivity _activity;
         private static int? _pendingPick;
+        private static AquaMaster4Device _second;
 
         private static int Main(string[] args)
         {
@@ -107,13 +111,20 @@ namespace AndroidHost
                 _activity.PerformBackPressed();
                 return;
             }
-            if (line == "tap")
+            if (line == "tap" || line == "tap 2")
             {
-                Tap(device);
+                // `tap 2` holds a second simulated device (the next device id) to the phone.
+                Tap(line == "tap" ? device : _second ?? (_second = new AquaMaster4Device(deviceId: device.DeviceId + 1)));
                 return;
             }
 
             var parts = line.Split(new[] { ' ' }, 2);
+            if (parts[0] == "key")
+            {
+                // `key password`: the simulated device takes another password than the phone's master password.
+                device.Key = AquaMaster.Core.Encryption.DoapEncryptor.GetHashFromUserInputPassword(parts.Length > 1 ? parts[1] : string.Empty);
+                return;
+            }
             if (parts[0] == "set")
             {
                 var nameValue = parts.Length > 1 ? parts[1].Split(new[] { ' ' }, 2) : new string[0];
@@ -142,7 +153,7 @@ namespace AndroidHost
             var start = DateTime.UtcNow;
             while (true)
             {
-                MainThread.RunUntilIdle(TimeSpan.FromMilliseconds(100));
+                MainThread.RunUntilIdle(TimeSpan.FromMilliseconds(100), Limit);
                 var now = DateTime.UtcNow;
                 var exchanged = device.Exchanges > exchangesBefore;
                 if (exchanged && now - device.LastExchange > TimeSpan.FromSeconds(1))
@@ -153,12 +164,20 @@ namespace AndroidHost
 
             tag.Remove();
             Console.WriteLine($"[host] device taken away after {device.Exchanges - exchangesBefore} exchanges");
-            MainThread.RunUntilIdle(TimeSpan.FromMilliseconds(300));
+            MainThread.RunUntilIdle(TimeSpan.FromMilliseconds(300), Limit);
         }
 
         private static void Pump()
         {
-            MainThread.RunUntilIdle(Quiet);
+            try
+            {
+                MainThread.RunUntilIdle(Quiet, Limit);
+            }
+            catch (Exception e)
+            {
+                // On a phone the app would stop here; the host shows the fault and goes on.
+                Console.WriteLine("[host] the app threw on the main thread: " + e);
+            }
         }
     }
 }

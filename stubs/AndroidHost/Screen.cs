@@ -84,6 +84,12 @@ namespace AndroidHost
                 case SearchBar search:
                     Console.WriteLine($"{indent}entry: \"{search.Text}\"" + (string.IsNullOrEmpty(search.Placeholder) ? string.Empty : $" ({search.Placeholder})"));
                     return;
+                case Switch toggle:
+                    Console.WriteLine($"{indent}switch: " + (toggle.IsToggled ? "on" : "off"));
+                    return;
+                case Picker picker:
+                    Console.WriteLine($"{indent}picker: {picker.SelectedItem}");
+                    return;
                 case ListView list:
                     WalkList(list, depth);
                     return;
@@ -93,6 +99,9 @@ namespace AndroidHost
                 case ViewCell viewCell:
                     if (viewCell.View != null)
                         Walk(viewCell.View, depth);
+                    // A long press shows the cell's context actions.
+                    if (viewCell.ContextActions.Any())
+                        Console.WriteLine($"{indent}long press: " + string.Join(" | ", viewCell.ContextActions.Select(m => m.Text)));
                     return;
             }
 
@@ -113,10 +122,15 @@ namespace AndroidHost
                     yield return Tuple.Create(button.Text?.Trim(), button.Command, button.CommandParameter);
                 yield break;
             }
+            if (element is Cell withActions)
+            {
+                foreach (var action in withActions.ContextActions.Where(m => m.Command != null))
+                    yield return Tuple.Create(action.Text?.Trim(), action.Command, action.CommandParameter);
+            }
             if (element is View view)
             {
                 foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.Command != null))
-                    yield return Tuple.Create(FirstText(view), tap.Command, tap.CommandParameter);
+                    yield return Tuple.Create(FirstText(view) ?? IconName(view), tap.Command, tap.CommandParameter);
             }
             var children = element is ListView list ? list.TemplatedItems.Cast<Element>()
                 : element is ViewCell cell ? new Element[] { cell.View }
@@ -124,6 +138,21 @@ namespace AndroidHost
             foreach (var child in children.ToList())
                 foreach (var t in Touchables(child))
                     yield return t;
+        }
+
+        /// <summary>A touchable without text is named by its image file (`ic_edit 2` = the 2nd visible edit icon).</summary>
+        private static string IconName(Element element)
+        {
+            var image = new[] { element }.Concat(element.Descendants()).OfType<Image>().FirstOrDefault();
+            return image?.Source is FileImageSource file ? System.IO.Path.GetFileNameWithoutExtension(file.File) : null;
+        }
+
+        private static bool Shown(Element element)
+        {
+            for (; element != null; element = element.Parent)
+                if (element is VisualElement visual && !visual.IsVisible)
+                    return false;
+            return true;
         }
 
         private static string FirstText(Element element)
@@ -240,6 +269,15 @@ namespace AndroidHost
 
         public static void RunCommand(Activity activity, string name, string argument)
         {
+            // `#n` touches the n-th row of the page's list (as printed): the list selects its item.
+            var list = CurrentPage()?.Descendants().OfType<ListView>().FirstOrDefault(l => l.IsVisible && !l.IsGroupingEnabled);
+            if (list != null && name.StartsWith("#", StringComparison.Ordinal) && int.TryParse(name.Substring(1), out var row)
+                && row >= 0 && row < list.TemplatedItems.Count)
+            {
+                list.SelectedItem = list.TemplatedItems[row].BindingContext;
+                return;
+            }
+
             var context = CurrentPage()?.BindingContext;
             var command = context == null ? null : Resolve(context, name, out _) as ICommand;
             if (command == null)
@@ -257,7 +295,8 @@ namespace AndroidHost
                 }
                 if (nth < 0 || nth >= matches.Count)
                 {
-                    Console.WriteLine($"[host] no command or button {line} on this page");
+                    Console.WriteLine($"[host] no command or button {line} on this page; touchable: "
+                        + string.Join(", ", touchables.Select(t => t.Item1 ?? "(no text)").Distinct()));
                     return;
                 }
                 if (matches[nth].Item2.CanExecute(matches[nth].Item3))
@@ -285,6 +324,15 @@ namespace AndroidHost
             var ownerPath = path.Contains('.') ? path.Substring(0, path.LastIndexOf('.')) : null;
             var owner = ownerPath == null ? context : Resolve(context, ownerPath, out _);
             var property = owner?.GetType().GetProperty(path.Split('.').Last(), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+            // `set entry text` (`set entry#2 text`): types into the (n-th) visible entry, as the keyboard does.
+            var entry = property == null && path.StartsWith("entry", StringComparison.Ordinal)
+                ? CurrentPage().Descendants().OfType<Entry>().Where(Shown).ElementAtOrDefault(path.Contains('#') ? int.Parse(path.Substring(6)) - 1 : 0)
+                : null;
+            if (entry != null)
+            {
+                entry.Text = value;
+                return;
+            }
             if (property == null || !property.CanWrite)
             {
                 Console.WriteLine($"[host] no settable property {path}");

@@ -40,8 +40,7 @@ namespace AquaMaster.App.Helpers
                 }
                 if (dataType == AquaMaster.valueDataType.AmDataTypeCharSign.ToString())
                 {
-                    // Reads two bytes, so a one-byte value throws and ends up in the catch text.
-                    return BitConverter.ToInt16(byteVal, 0).ToString();
+                    return ((sbyte)byteVal[0]).ToString();
                 }
                 if (dataType == AquaMaster.valueDataType.AmDataTypeByte.ToString())
                 {
@@ -57,7 +56,7 @@ namespace AquaMaster.App.Helpers
                 }
                 if (dataType == AquaMaster.valueDataType.AmDataTypeSbyte.ToString())
                 {
-                    return Convert.ToSByte(byteVal[0]).ToString();
+                    return ((sbyte)byteVal[0]).ToString();
                 }
                 if (dataType == AquaMaster.valueDataType.AmDataTypeSInt16.ToString())
                 {
@@ -137,15 +136,15 @@ namespace AquaMaster.App.Helpers
                 }
                 if (dataType == AquaMaster.valueDataType.AmDataTypeChar.ToString())
                 {
-                    return BitConverter.GetBytes(byte.Parse(val));
+                    return new[] { byte.Parse(val) };
                 }
                 if (dataType == AquaMaster.valueDataType.AmDataTypeCharSign.ToString())
                 {
-                    return BitConverter.GetBytes(Convert.ToInt16(val));
+                    return new[] { (byte)Convert.ToSByte(val) };
                 }
                 if (dataType == AquaMaster.valueDataType.AmDataTypeByte.ToString())
                 {
-                    return BitConverter.GetBytes(Convert.ToByte(val));
+                    return new[] { Convert.ToByte(val) };
                 }
                 if (dataType == AquaMaster.valueDataType.AmDataTypeInt16.ToString())
                 {
@@ -157,7 +156,7 @@ namespace AquaMaster.App.Helpers
                 }
                 if (dataType == AquaMaster.valueDataType.AmDataTypeSbyte.ToString())
                 {
-                    return BitConverter.GetBytes(Convert.ToByte(val));
+                    return new[] { (byte)Convert.ToSByte(val) };
                 }
                 if (dataType == AquaMaster.valueDataType.AmDataTypeSInt16.ToString())
                 {

@@ -48,9 +48,6 @@ namespace AquaMaster.App.Communication.Handshake
             // A zero block reporting 0 available blocks falls back to DefaultNumberOfBlocks, e.g.
             // 0 becomes 5.
             this.TotalBlocksAvailable = this.ZeroBlock.NumBlocksAvailable != 0 ? this.ZeroBlock.NumBlocksAvailable : DefaultNumberOfBlocks;
-            // Block 1 counts as collected from the start; later blocks are added as their frames
-            // arrive.
-            this.CollectedBlocks.Add(this.CurrentBlock);
             this.EventLogger.Log(new StringMessage("-> Handshake started"));
         }
 

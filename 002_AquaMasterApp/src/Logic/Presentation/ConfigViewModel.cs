@@ -95,8 +95,7 @@ namespace AquaMaster.App.Logic.Presentation
                 var csvFormatted = new List<string>();
                 var configurationVariable = "VARIABLE_TEXT".Translate();
                 var configurationValue = "VALUE_TEXT".Translate();
-                // The header line uses a comma while the rows below use a semicolon.
-                csvFormatted.Add(string.Format("{0},{1}\r\n", configurationVariable, configurationValue));
+                csvFormatted.Add(string.Format("{0};{1}\r\n", configurationVariable, configurationValue));
                 foreach (var category in AquaMasterPo.Categories)
                 {
                     foreach (var item in category.Items)

@@ -121,8 +121,8 @@ namespace AquaMaster.App.Logic.Presentation
                 foreach (Category category in AquaMasterPo.Categories)
                 {
                     // One line per item with a value and non-empty text, e.g. "Flow Rate" becomes
-                    // "Flow_Rate = <display format>" ending in CRLF.
-                    list.AddRange(category.Items.Where(categoryItem => categoryItem.Value != null && !string.IsNullOrEmpty(categoryItem.ValueText)).Select(categoryItem => $"{categoryItem.Title.Replace(" ", "_")} = {categoryItem.DisplayFormat}\r\n"));
+                    // "Flow_Rate = <value>" ending in CRLF.
+                    list.AddRange(category.Items.Where(categoryItem => categoryItem.Value != null && !string.IsNullOrEmpty(categoryItem.ValueText)).Select(categoryItem => $"{categoryItem.Title.Replace(" ", "_")} = {categoryItem.ValueText}\r\n"));
                 }
                 var date = DateTime.Now.ToString("yyyy-MM-dd");
                 // Prefers the device's last access date over today for subject and file name.

@@ -328,7 +328,7 @@ namespace AquaMaster.App.Logic.Presentation
         private void CheckLoggerLimits()
         {
             // TotalizerServiceId (10)
-            if (this.SelectedOption?.LoggerRequest == TotalizerServiceId)
+            if (this.SelectedOption?.ServiceId == TotalizerServiceId)
             {
                 this.ApplyLimits = false;
                 this.MinimumFromDate = DateTime.MinValue;
@@ -617,7 +617,7 @@ namespace AquaMaster.App.Logic.Presentation
 			BuildLoggerOptions();
 
 			// Null when the requested logger is not among the unlocked options built above.
-			SelectedOption = LoggerOptions.FirstOrDefault(x => x.LoggerRequest == option.LoggerRequest);
+			SelectedOption = LoggerOptions.FirstOrDefault(x => x.LoggerRequest == option.LoggerRequest && x.ServiceId == option.ServiceId);
 		}
 
         

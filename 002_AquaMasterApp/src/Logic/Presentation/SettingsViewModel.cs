@@ -39,8 +39,15 @@ namespace AquaMaster.App.Logic.Presentation
             NavigateToEditMasterPasswordCommand = new Command(() => ShowViewModel<EditMasterPassViewModel>());
             NavigateToSupportedDevicesCommand = new Command(() => ShowViewModel<SupportedDevicesViewModel>());
 
-            // The PIN editor reports its outcome: a PIN keeps the lock on, an empty one turns it off.
-            _pinSetToken = _messenger.Subscribe<PinSetEvent>(e => PinOn = !string.IsNullOrEmpty(e.Pin));
+            // The PIN editor reports its outcome: with the lock on, a PIN keeps it on and an empty
+            // one (no PIN set) turns it off.
+            _pinSetToken = _messenger.Subscribe<PinSetEvent>(e =>
+            {
+                if (PinOn)
+                {
+                    PinOn = !string.IsNullOrEmpty(e.Pin);
+                }
+            });
         }
 
         public HeaderPartViewModel Hpvm { get; set; }

@@ -149,6 +149,7 @@ namespace AquaMaster.App.Logic.Presentation
             {
                 // The file is deleted only after the user confirms.
                 _persistentStore.DeleteDdfFile(device.DeviceTypeName);
+                ReloadDevices();
             }
         }
     }

@@ -144,10 +144,9 @@ namespace AquaMaster.App.Visuals.Controls
         #endregion
         public ExpandableView()
         {
-            InitializeComponent();
-
-            // Assigned after InitializeComponent, with no change notification for this property.
+            // Assigned before InitializeComponent, so the tap bindings find it (no change notification).
             ToggleExpandCommand = new Command<ExpandableView>(DefaultToggleExpandAction);
+            InitializeComponent();
 
             // Icon file names resolve through each platform's own image resources.
             OpenedImage.Source = "icon_list_open.png";

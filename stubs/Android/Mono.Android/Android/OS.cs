@@ -118,13 +118,17 @@ namespace Android.OS
             }
         }
 
-        /// <summary>Runs queued work until nothing new has arrived for <paramref name="quiet"/>; returns how many items ran.</summary>
-        public static int RunUntilIdle(TimeSpan quiet)
+        /// <summary>Runs queued work until nothing new has arrived for <paramref name="quiet"/>, or until <paramref name="limit"/>
+        /// has passed (work that polls never goes quiet); returns how many items ran.</summary>
+        public static int RunUntilIdle(TimeSpan quiet, TimeSpan? limit = null)
         {
             var count = 0;
+            var watch = System.Diagnostics.Stopwatch.StartNew();
             while (true)
             {
                 count += RunPending();
+                if (limit.HasValue && watch.Elapsed > limit.Value)
+                    return count;
                 lock (Queue)
                 {
                     if (Queue.Count == 0 && !Monitor.Wait(Queue, quiet))

@@ -63,7 +63,7 @@ namespace Xamarin.Forms.Platform.Android
             _application?.SendSleep();
         }
 
-        /// <summary>An open dialog is canceled first; then the top modal page or the MainPage handles the key; else the activity finishes.</summary>
+        /// <summary>An open dialog is canceled first; then the top modal page, an open side drawer or the MainPage handles the key; else the activity finishes.</summary>
         public override void OnBackPressed()
         {
             var dialog = AlertDialog.Showing.LastOrDefault();
@@ -81,6 +81,12 @@ namespace Xamarin.Forms.Platform.Android
                     mainPage.Navigation.PopModalAsync();
                 return;
             }
+            // An open side drawer (Android's DrawerLayout) takes the key first and closes.
+            if (((mainPage as NavigationPage)?.CurrentPage ?? mainPage) is FlyoutPage drawer && drawer.IsPresented)
+            {
+                drawer.IsPresented = false;
+                return;
+            }
             if (mainPage != null && mainPage.SendBackButtonPressed())
                 return;
             base.OnBackPressed();
@@ -96,7 +102,11 @@ namespace Xamarin.Forms.Platform.Android
 
         private void OnApplicationPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(Application.MainPage) && _resumed)
+            if (e.PropertyName != nameof(Application.MainPage))
+                return;
+            // The containers of a new MainPage are followed at once, so an Appearing sent before resume reaches their pages.
+            EnablePlatform(_application.MainPage);
+            if (_resumed)
                 ShowMainPage();
         }
 
