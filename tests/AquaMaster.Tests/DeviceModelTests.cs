@@ -24,10 +24,12 @@ namespace AquaMaster.Tests
     public class DeviceModelTests
     {
         private readonly IContainer _container;
+        private readonly PhoneFixture _phone;
 
         public DeviceModelTests(PhoneFixture phone)
         {
             _container = phone.Container;
+            _phone = phone;
         }
 
         [Fact]
@@ -46,7 +48,7 @@ namespace AquaMaster.Tests
                 Value(20, 1, 0x04), // DiagnosticFlags: bit 2, flow above range
             });
             var current = _container.Resolve<ICurrentDevice>();
-            current.AssignCurrentDevice(device);
+            _phone.Run(() => current.AssignCurrentDevice(device));
             var messenger = _container.Resolve<IMvxMessenger>();
             var security = device.GetSecurityFeature();
 
@@ -82,7 +84,7 @@ namespace AquaMaster.Tests
                     CurrentValues = { Value(1, 2, 2) },
                 };
                 _container.Resolve<IDeviceRepository>().Upsert(id, device);
-                _container.Resolve<ICurrentDevice>().AssignCurrentDevice(device);
+                _phone.Run(() => _container.Resolve<ICurrentDevice>().AssignCurrentDevice(device));
                 Settings.MasterPassword = key;
                 Settings.PinCode = "AB-CD";
                 Settings.PinRequired = true;

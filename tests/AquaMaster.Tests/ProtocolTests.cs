@@ -24,10 +24,12 @@ namespace AquaMaster.Tests
     {
         private static readonly byte[] Key = DoapEncryptor.GetHashFromUserInputPassword("1234");
         private readonly IContainer _container;
+        private readonly PhoneFixture _phone;
 
         public ProtocolTests(PhoneFixture phone)
         {
             _container = phone.Container;
+            _phone = phone;
         }
 
         [Fact]
@@ -95,7 +97,8 @@ namespace AquaMaster.Tests
             var dispatcher = _container.Resolve<INfcDataDispatcher>();
             var messenger = _container.Resolve<IMvxMessenger>();
             // A current device without pending edits: the zero block starts a read, not an upload.
-            _container.Resolve<ICurrentDevice>().AssignCurrentDevice(new AmDevice { CurrentDeviceInfo = { DeviceType = "AquaMaster4" } });
+            // App events are published on the app's threads, as the NFC thread and the screens do.
+            _phone.Run(() => _container.Resolve<ICurrentDevice>().AssignCurrentDevice(new AmDevice { CurrentDeviceInfo = { DeviceType = "AquaMaster4" } }));
             var device = new AquaMaster4Device(Key);
             var progress = new List<ProgressBarForPacketsChangedEvent>();
             var toasts = new List<string>();
@@ -104,17 +107,17 @@ namespace AquaMaster.Tests
             {
                 dispatcher.SetContext(_container.Resolve<FirmwareUploadContext>());
                 dispatcher.Reset(true);
-                dispatcher.Dispatch(new NfcData { Contents = Reply(device, 0) });
+                _phone.Run(() => dispatcher.Dispatch(new NfcData { Contents = Reply(device, 0) }));
                 var handshake = Assert.IsType<HandshakeContext>(progress.Single().Sender);
 
-                dispatcher.Dispatch(new NfcData { Contents = Reply(device, 1) });
+                _phone.Run(() => dispatcher.Dispatch(new NfcData { Contents = Reply(device, 1) }));
                 Assert.Same(handshake, progress.Last().Sender);
                 Assert.Equal((1, device.NumBlocksAvailable), (progress.Last().CurrentPacket, progress.Last().TotalPackets));
 
                 // Block 3 instead of 2: the collecting state fails the read and the next reply starts anew.
-                dispatcher.Dispatch(new NfcData { Contents = Reply(device, 3) });
+                _phone.Run(() => dispatcher.Dispatch(new NfcData { Contents = Reply(device, 3) }));
                 Assert.Single(toasts);
-                dispatcher.Dispatch(new NfcData { Contents = Reply(device, 0) });
+                _phone.Run(() => dispatcher.Dispatch(new NfcData { Contents = Reply(device, 0) }));
                 Assert.NotSame(handshake, Assert.IsType<HandshakeContext>(progress.Last().Sender));
             }
 
