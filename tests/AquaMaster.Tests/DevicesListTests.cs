@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>The devices list in the side menu, and adding or editing an instrument (issue 9).</summary>
+    /// <summary>The devices list in the side menu, and adding or editing an instrument.</summary>
     public class DevicesListTests
     {
         [Fact]
@@ -15,7 +15,8 @@ namespace AquaMaster.Tests
                     "Edit 2", "set DeviceName Pump", "Save", "Gpvm.ActionCommand DEVICELIST",
                     "set DeviceFilter pu", "set DeviceFilter", "Remove 1",
                     "Add device", "set DeviceName Manual", "set DeviceId 123", "Add", "Gpvm.ActionCommand DEVICELIST",
-                    "Select 1"));
+                    "Select 1", "Gpvm.ActionCommand DEVICELIST", "Add device", "set DeviceName Copy", "set DeviceId 40012346", "Add",
+                    "back", "tap 2"));
                 Assert.Contains("label: 40012345", s[4]);
                 Assert.Contains("label: 40012346", s[4]);
                 Assert.StartsWith("AddEditInstrumentPage", s[5]);
@@ -29,6 +30,8 @@ namespace AquaMaster.Tests
                 Assert.Contains("label: Pump", s[16]);
                 Assert.StartsWith("ShellPage", s[17]);
                 Assert.Contains("label: Manual", s[17]);
+                Assert.StartsWith("AddEditInstrumentPage", s[22]);
+                Assert.DoesNotContain("the app threw", string.Concat(s));
             }
         }
 

@@ -115,8 +115,10 @@ namespace AquaMaster.App.Logic.Presentation
 
         private void AddEditAction()
         {
-            // A device needs a name and the id the phone reads from it.
-            if (string.IsNullOrWhiteSpace(DeviceName) || string.IsNullOrWhiteSpace(DeviceId))
+            // A device needs a name and the id the phone reads from it, and no other stored device
+            // may have that id.
+            if (string.IsNullOrWhiteSpace(DeviceName) || string.IsNullOrWhiteSpace(DeviceId)
+                || _deviceRepository.GetAll().Any(d => d.DeviceId == DeviceId.Trim() && d.Id != _device?.CurrentDeviceInfo.Id))
             {
                 return;
             }

@@ -81,7 +81,7 @@ namespace AquaMaster.App.Services.ConfigTemplateRepository
             _templates = null;
 
             EnsureTemplatesLoaded();
-            return _templates.SingleOrDefault(t => t.Name == name);
+            return _templates.FirstOrDefault(t => t.Name == name);
         }
 
         public void Upsert(ConfigTemplate template)
