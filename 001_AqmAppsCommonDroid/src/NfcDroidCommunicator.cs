@@ -170,11 +170,11 @@ namespace AqmAppsCommon.Droid
                 // which is needed to look up the stored password.
                 var deviceId = new NfcContents(data, new byte[16]).DeviceId.ToString();
                 var o = _deviceRepository.GetAll().SingleOrDefault(e => e.DeviceId == deviceId);
-                // Unknown devices, and known ones without a user password, are decoded with the
-                // master password.
+                // Unknown devices, and known ones whose PasswordType is Normal, are decoded with
+                // the master password.
                 var password = o != null ? o.Password : Settings.MasterPassword;
                 if (o != null)
-                    if (o.PasswordType != AquaMaster.Core.Helpers.PasswordType.UserPassword)
+                    if (o.PasswordType == AquaMaster.Core.Helpers.PasswordType.Normal)
                         password = Settings.MasterPassword;
                 var contents =
                     new NfcContents(data, password.Length == 16 ? password : new byte[16]);
@@ -218,17 +218,17 @@ namespace AqmAppsCommon.Droid
             return m.NfcContents;
         }
 
-        public void Write(NfcContents contents)
-        {
-            Write(contents, NfcSettings.Timeout);
-        }
-
         /// <summary>
         /// Holds the message until RequestDispatch sends it; it stays held, so a retry resends it.
         /// </summary>
+        public void Write(NfcContents contents)
+        {
+            _lastMessage = new NfcMessage {NfcContents = contents, Timeout = NfcSettings.Timeout};
+        }
+
         public void Write(NfcContents contents, int responseTimeout = 500)
         {
-            _lastMessage = new NfcMessage {NfcContents = contents, Timeout = responseTimeout};
+            _toSend.Enqueue(new NfcMessage {NfcContents = contents, Timeout = responseTimeout});
         }
 
         public void RequestDispatch()

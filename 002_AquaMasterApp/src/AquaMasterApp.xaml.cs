@@ -38,7 +38,6 @@ namespace AquaMaster.App
 			Resources["TextEditTemplate"] = new DataTemplate(new i().LoadDataTemplate);
 			Resources["OptionPickerTemplate"] = new DataTemplate(new j().LoadDataTemplate);
 			Resources["DateTimeConfigItemTemplate"] = new DataTemplate(new DateTimeConfigItemTemplate().LoadDataTemplate);
-			Resources["LogEntryCellTemplate"] = new DataTemplate(CreateLogEntryCell);
 			Resources["SeriesRecordSelector"] = new SeriesRecordSelector
 			{
 				SeriesRecordv1 = new DataTemplate(LoadValueTimeCell),
@@ -83,7 +82,7 @@ namespace AquaMaster.App
 			AbsoluteLayout.SetLayoutBounds (valuesLabel, new Rectangle (1, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			AbsoluteLayout.SetLayoutFlags (valuesLabel, AbsoluteLayoutFlags.PositionProportional);
 			valuesLabel.Style = (Style)Resources ["WhiteValueStyle"];
-			valuesLabel.SetBinding (Label.TextProperty, "ValueOne");
+			valuesLabel.SetBinding (Label.TextProperty, "Values");
 			layout.Children.Add (valuesLabel);
 
 			cell.View = layout;
@@ -447,6 +446,10 @@ namespace AquaMaster.App
             global::AquaMaster.App.Visuals.Helpers.GroupItemTemplateSelector group = new global::AquaMaster.App.Visuals.Helpers.GroupItemTemplateSelector ();
 
             __root.SetValue (global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness (0, 5, 0, 5));
+            // The expand and collapse commands come from the group's binding context, which loads
+            // the group's data on open and releases it on close.
+            __root.SetBinding (AquaMaster.App.Visuals.Controls.ExpandableView.FeedDataCommandProperty, "FeedDataCommand");
+            __root.SetBinding (AquaMaster.App.Visuals.Controls.ExpandableView.ReleaseDataCommandProperty, "ReleaseDataCommand");
             // The open state is kept on the group, so a rebuilt cell opens as the user left it.
             __root.SetBinding (AquaMaster.App.Visuals.Controls.ExpandableView.IsExpandedProperty, "IsExpanded");
 
@@ -606,6 +609,10 @@ namespace AquaMaster.App
             NameScope.SetNameScope(expandableView, expandableViewNameScope);
             ((INameScope)expandableViewNameScope).RegisterName("EV", expandableView);
 
+            // These bindings resolve against the group's binding context, letting opening load
+            // data and closing release it.
+            expandableView.SetBinding(ExpandableView.FeedDataCommandProperty, "FeedDataCommand");
+            expandableView.SetBinding(ExpandableView.ReleaseDataCommandProperty, "ReleaseDataCommand");
             // The open state is kept on the group, so a rebuilt cell opens as the user left it.
             expandableView.SetBinding(ExpandableView.IsExpandedProperty, "IsExpanded");
 

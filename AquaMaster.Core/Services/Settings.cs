@@ -10,7 +10,7 @@ namespace AquaMaster.Core.Services
 {
     /// <summary>
     /// The app's settings, kept across restarts in the data file "settings.xml" of the persistent
-    /// store. The store is Store when set, otherwise the IPersistentStore registered in Mvx.
+    /// store, the IPersistentStore registered in Mvx.
     /// </summary>
     public static class Settings
     {
@@ -21,9 +21,6 @@ namespace AquaMaster.Core.Services
         private static IPersistentStore _store;
         private static Dictionary<string, string> _values;
 
-        /// <summary>
-        /// Setting a store drops the values read so far; the next read loads them from it.
-        /// </summary>
         public static IPersistentStore Store
         {
             get
@@ -31,14 +28,6 @@ namespace AquaMaster.Core.Services
                 lock (Sync)
                 {
                     return _store ?? (_store = Mvx.Resolve<IPersistentStore>());
-                }
-            }
-            set
-            {
-                lock (Sync)
-                {
-                    _store = value;
-                    _values = null;
                 }
             }
         }

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>Editing the configuration and sending it on the next touch (issue 11).</summary>
+    /// <summary>Editing the configuration and sending it on the next touch.</summary>
     public class ConfigTests
     {
         [Fact]

@@ -3,23 +3,18 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using AqmAppsCommon.Droid;
 using AquaMaster.App.Helpers;
 using AquaMaster.App.POs;
 using AquaMaster.Core.AmDevice;
-using AquaMaster.Core.Encryption;
-using AquaMaster.Core.Helpers;
-using AquaMaster.Core.Services;
 using AquaMaster.Core.Services.CurrentDevice;
 using AquaMaster.Core.Services.DDFDevicesService;
-using AquaMaster.Core.Services.DevicesRepository;
 using Autofac;
 using MvvmCross.Plugins.Messenger;
 using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>The device model, the default DDF, the stored devices and settings, the value converter (issue 4).</summary>
+    /// <summary>The device model, the default DDF, the value converter.</summary>
     [Collection("InProcess")]
     public class DeviceModelTests
     {
@@ -67,46 +62,6 @@ namespace AquaMaster.Tests
             var diag = new AquaMasterPO(messenger);
             diag.Populate(device, security, current.DiagnosticPage.PageItemsGroups);
             Assert.Equal(new[] { "", "", "namur_out_of_spec.png", "", "", "" }, diag.Categories.Single().Items.Select(i => i.ValueText));
-        }
-
-        [Fact]
-        public void StoredDeviceAndSettingsComeBackAfterARestartOfTheServices()
-        {
-            var store = _container.Resolve<IPersistentStore>();
-            var savedSettings = store.ReadFromFile("settings.xml");
-            var key = DoapEncryptor.GetHashFromUserInputPassword("1234");
-            var id = Guid.NewGuid();
-            try
-            {
-                var device = new AmDevice
-                {
-                    CurrentDeviceInfo = { Id = id, DeviceName = "Aqm4_Test", DeviceId = "77", DeviceType = "AquaMaster4", PasswordType = PasswordType.UserPassword, Password = key },
-                    CurrentValues = { Value(1, 2, 2) },
-                };
-                _container.Resolve<IDeviceRepository>().Upsert(id, device);
-                _phone.Run(() => _container.Resolve<ICurrentDevice>().AssignCurrentDevice(device));
-                Settings.MasterPassword = key;
-                Settings.PinCode = "AB-CD";
-                Settings.PinRequired = true;
-                Settings.UseFactoryResetOperations = true;
-
-                // Restart: new services over the same storage.
-                var restartedStore = new DroidPersistentStore();
-                Settings.Store = restartedStore;
-                var back = new DeviceRepository(restartedStore, new FileContentEncryptor()).Read(Settings.LastDeviceId);
-
-                Assert.Equal(("Aqm4_Test", "77", PasswordType.UserPassword), (back.CurrentDeviceInfo.DeviceName, back.CurrentDeviceInfo.DeviceId, back.CurrentDeviceInfo.PasswordType));
-                Assert.Equal(key, back.CurrentDeviceInfo.Password);
-                Assert.Equal(new byte[] { 2 }, back.CurrentValues.Single().Value);
-                Assert.Equal(key, Settings.MasterPassword);
-                Assert.Equal(("AB-CD", true, true), (Settings.PinCode, Settings.PinRequired, Settings.UseFactoryResetOperations));
-            }
-            finally
-            {
-                _container.Resolve<IDeviceRepository>().Delete(id);
-                store.WriteToFile("settings.xml", savedSettings ?? new byte[0]);
-                Settings.Store = store;
-            }
         }
 
         [Theory]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>Uploading a firmware file picked on the phone to the simulated device (issue 14).</summary>
+    /// <summary>Uploading a firmware file picked on the phone to the simulated device.</summary>
     public class FirmwareTests
     {
         [Theory]

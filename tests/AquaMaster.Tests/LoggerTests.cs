@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>Reading the device's logger for a range, appending the next range and sharing it as CSV (issue 13).</summary>
+    /// <summary>Reading the device's logger for a range, appending the next range and sharing it as CSV.</summary>
     public class LoggerTests
     {
         [Fact]

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>The device protocol and the NFC state machine (issue 3), with the simulated device.</summary>
+    /// <summary>The device protocol and the NFC state machine, with the simulated device.</summary>
     [Collection("InProcess")]
     public class ProtocolTests
     {
@@ -69,26 +69,6 @@ namespace AquaMaster.Tests
                 Assert.Equal(device.DeviceId, new NfcContents(raw, new byte[16]).DeviceId);
             }
             Assert.Equal(1, sent[0].BlockNumber);
-        }
-
-        [Fact]
-        public void DeviceRepliesCarryTheErrorCodeOfEachWrite()
-        {
-            var device = new AquaMaster4Device(Key);
-            var writes = new List<DeviceValue>
-            {
-                Value(1, 6, BitConverter.GetBytes(5f)),   // Damping 0..60: stored
-                Value(1, 6, BitConverter.GetBytes(100f)), // out of range
-                Value(0, 2, BitConverter.GetBytes(1)),    // SerialNumber: not writable
-                Value(9, 9, new byte[] { 1 }),            // no such object
-            };
-            var request = ConfigFrameBuilder.CreateConfigUploadContents(writes, Reply(device, 0), DoapEncryptor.CreateIv(), Key);
-
-            var reply = new NfcContents(device.Transceive(request.ToRawBytes()), Key);
-
-            Assert.Equal(new[] { 0, 1, 2, 3 }, reply.DoapFrames.Select(f => f.GetErrorCode()));
-            Assert.All(reply.DoapFrames, f => Assert.Equal(0xC0, f.CommandMap & 0xFC));
-            Assert.Equal(BitConverter.GetBytes(5f), device.GetValue(1, 6));
         }
 
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>Holding the phone to the simulated device and reading it (issue 8).</summary>
+    /// <summary>Holding the phone to the simulated device and reading it.</summary>
     public class ReadDeviceTests
     {
         [Fact]

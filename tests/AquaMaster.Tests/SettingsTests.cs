@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>Settings: the PIN lock and the master password (issue 15).</summary>
+    /// <summary>Settings: the PIN lock and the master password.</summary>
     public class SettingsTests
     {
         [Fact]
@@ -32,12 +32,14 @@ namespace AquaMaster.Tests
             using (var host = new Host())
             {
                 var s = Screens(host.Run("key secret", "AgreedCommand", "tap", "cancel", "Gpvm.ActionCommand DEVICELIST",
-                    "Settings", "NavigateToEditMasterPasswordCommand", "set MasterPassword secret", "SaveCommand", "back", "tap"));
+                    "Settings", "NavigateToEditMasterPasswordCommand", "set MasterPassword secret", "SaveCommand", "back",
+                    "Gpvm.ActionCommand DEVICELIST", "Edit 1", "Save", "tap"));
                 Assert.Contains("The device did not accept the password.", s[3]);
                 Assert.DoesNotContain("label: Flow rate", s[3]);
-                Assert.StartsWith("ShellPage", s[11]);
-                Assert.Contains("label: Flow rate", s[11]);
-                Assert.DoesNotContain("did not accept", s[11]);
+                Assert.StartsWith("AddEditInstrumentPage", s[12]);
+                Assert.StartsWith("ShellPage", s[14]);
+                Assert.Contains("label: Flow rate", s[14]);
+                Assert.DoesNotContain("did not accept", s[14]);
             }
         }
 

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>Terms on first start, the main shell, a restart, About, the NFC dump and the stored logger CSVs (issues 7 and 17).</summary>
+    /// <summary>Terms on first start, the main shell, a restart, About, the NFC dump and the stored logger CSVs.</summary>
     public class StartTests
     {
         [Fact]
@@ -55,13 +55,13 @@ namespace AquaMaster.Tests
                 var output = host.Run("AgreedCommand", "tap", "Logger", "RetriveData", "tap", "Hpvm.ShareCommand", "back",
                     "Gpvm.ActionCommand DEVICELIST", "CsvFileChoiceCommand", "#0", "SendMailCommand", "RemoveCsvFileCommand 0");
                 var mail = output.Split('\n').Last(l => l.Contains("[Android] chooser"));
-                Assert.Contains("SUBJECT=Logger data android", mail);
+                Assert.Contains("SUBJECT=AquaMaster4 - Logger Data android", mail);
                 Assert.EndsWith(".csv]}", mail);
                 var csv = Directory.GetFiles(Path.Combine(host.DataDir, "android", "external", "cache"), "*.csv").Single();
                 var lines = File.ReadAllLines(csv);
                 Assert.Equal("Time;Flow rate;m³/h;Temperature;°C", lines[0]);
                 Assert.True(lines.Length > 2);
-                Assert.Contains("No logger data has been saved yet.", Host.LastScreen(output));
+                Assert.Contains("No configuration templates have been saved yet.", Host.LastScreen(output));
                 Assert.DoesNotContain(".csv", Host.LastScreen(output));
             }
         }

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>Supported devices: the default definition, adding a definition file, removing one (issue 16).</summary>
+    /// <summary>Supported devices: the default definition, adding a definition file, removing one.</summary>
     public class SupportedDevicesTests
     {
         [Fact]

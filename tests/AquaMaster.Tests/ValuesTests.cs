@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>The process values and diagnostics tabs, their CSV e-mail and "Simulate readout" (issue 10).</summary>
+    /// <summary>The process values and diagnostics tabs, their CSV e-mail and "Simulate readout".</summary>
     public class ValuesTests
     {
         [Fact]

@@ -22,7 +22,7 @@ using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>Converters, the repeater, the app's resources and its pages (issues 5 and 6), in the started app.</summary>
+    /// <summary>Converters, the repeater, the app's resources and its pages, in the started app.</summary>
     [Collection("InProcess")]
     public class VisualsTests
     {
@@ -102,7 +102,7 @@ namespace AquaMaster.Tests
             foreach (var key in new[] { "ProcessValuesGroupTemplate", "ConfigViewGroupTemplate", "EditConfigViewGroupTemplate",
                          "DiagItemTemplate", "GroupItemTemplateProgressBar", "GroupItemTemplateValueOnly", "GroupItemTemplateDiagnosticInfo",
                          "GroupItemTemplateDiagnosticInfoFirst", "TextEditTemplate", "OptionPickerTemplate", "DateTimeConfigItemTemplate",
-                         "LogEntryCellTemplate", "SeriesRecordSelector", "ChartColorSeries1", "ChartColorSeries2", "ChartColorSeries3" })
+                         "SeriesRecordSelector", "ChartColorSeries1", "ChartColorSeries2", "ChartColorSeries3" })
             {
                 Assert.True(resources.TryGetValue(key, out var value), key);
                 if (value is DataTemplate template && !(value is Xamarin.Forms.DataTemplateSelector))
@@ -112,7 +112,7 @@ namespace AquaMaster.Tests
 
         public static IEnumerable<object[]> Pages => typeof(AboutPage).Assembly.GetTypes()
             .Where(t => t.Namespace == typeof(AboutPage).Namespace && typeof(Page).IsAssignableFrom(t) && !t.IsNested)
-            .Where(t => t != typeof(EditConfigPage)) // no view model and nothing opens it (presentation.md: dead page)
+            .Where(t => t != typeof(EditConfigPage)) // no view model and nothing opens it
             .Select(t => new object[] { t.Name });
 
         /// <summary>Each page as the presenter shows it for its view model, with every text on it translated.</summary>

@@ -10,17 +10,11 @@ namespace MvvmCross.Core.ViewModels
         {
             ViewModelType = viewModelType ?? throw new ArgumentNullException(nameof(viewModelType));
             ParameterValues = parameterBundle;
-            PresentationValues = presentationBundle;
-            RequestedBy = requestedBy ?? MvxRequestedBy.Unknown;
         }
 
         public Type ViewModelType { get; }
 
         public MvxBundle ParameterValues { get; }
-
-        public MvxBundle PresentationValues { get; }
-
-        public MvxRequestedBy RequestedBy { get; }
 
         public static MvxViewModelRequest GetDefaultRequest(Type viewModelType)
             => new MvxViewModelRequest(viewModelType, null, null, MvxRequestedBy.Unknown);

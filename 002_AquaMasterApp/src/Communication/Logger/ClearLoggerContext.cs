@@ -6,7 +6,7 @@ using MvvmCross.Plugins.Messenger;
 namespace AquaMaster.App.Communication.Logger
 {
     /// <summary>
-    /// Empties the logger on the device at the next tag contact.
+    /// Context for emptying the device's logger; it has no operation of its own yet.
     /// </summary>
     public class ClearLoggerContext : CommunicationContextBase
     {
@@ -14,7 +14,6 @@ namespace AquaMaster.App.Communication.Logger
             ICurrentDevice currentDevice, IDeviceRepository deviceRepository, IMvxMessenger messenger)
             : base(dispatcher, communicator, currentDevice, deviceRepository, messenger)
         {
-            GotoState(new ClearLoggerState(this, messenger));
         }
     }
 }

@@ -20,7 +20,6 @@ namespace AquaMaster.App.Communication.Logger
         public const byte WriteCommand = 0x40;
         public const byte LoggerSubsystem = 10;
         public const byte IntervalDataObjectIndex = 1;
-        public const byte ClearDataObjectIndex = 2;
 
         private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
@@ -40,12 +39,6 @@ namespace AquaMaster.App.Communication.Logger
         public static NfcContents GetNextRecordContents(LoggerContext context, LoggerRetrivalRequest request)
         {
             return ContentsToSend(context, new DoapFrame(ReadCommand, (byte)request.Request.ServiceId, (byte)request.Request.LoggerRequest));
-        }
-
-        public static NfcContents GetClearLoggerContents(CommunicationContextBase context)
-        {
-            // Writing 0 logs empties the device's logger.
-            return ContentsToSend(context, new DoapFrame(WriteCommand, LoggerSubsystem, ClearDataObjectIndex, new byte[2]));
         }
 
         private static uint ToSeconds(DateTime time)

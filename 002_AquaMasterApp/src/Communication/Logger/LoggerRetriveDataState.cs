@@ -22,13 +22,11 @@ namespace AquaMaster.App.Communication.Logger
         public const string Totalizer = "Totalizer";
         private int retryAttemps;
         private const int numberOfRetryAttepms = 5;
-        private readonly MvxSubscriptionToken _cancelToken;
 
         protected LoggerContext Context => (LoggerContext)base.Context;
         public LoggerRetriveDataState(LoggerContext context, IMvxMessenger messenger, LoggerRetrivalRequest request) : base(context, messenger)
         {
             _request = request;
-            _cancelToken = _messenger.Subscribe<LoggerCancelEvent>(Cancel);
             Context.EventLogger.Log(new StringMessage("-> Getting logger data"));
         }
 

@@ -7,8 +7,8 @@ using MvvmCross.Plugins.Messenger;
 namespace AquaMaster.App.Communication.Logger
 {
     /// <summary>
-    /// The app's logger service: a read-out or a clear switches the dispatcher to the logger
-    /// contexts, so the next tag contact runs them.
+    /// The app's logger service: a read-out switches the dispatcher to the logger context, so the
+    /// next tag contact runs it; a reset returns the dispatcher to the plain read.
     /// </summary>
     public class LoggerService : AbstractLoggerService
     {
@@ -31,7 +31,7 @@ namespace AquaMaster.App.Communication.Logger
 
         public override void ResetLogger()
         {
-            _dispatcher.SetContext(_scope.Resolve<ClearLoggerContext>());
+            _dispatcher.Reset(true);
         }
     }
 }

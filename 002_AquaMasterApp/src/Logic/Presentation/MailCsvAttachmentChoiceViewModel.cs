@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using AquaMaster.App.Logic.Parts;
-using AquaMaster.Core.Extensions;
 using AquaMaster.Core.Services;
 using AquaMaster.Core.Infrastructure;
 using MvvmCross.Core.ViewModels;
@@ -28,7 +27,7 @@ namespace AquaMaster.App.Logic.Presentation
         {
             _persistentStore = persistentStore;
             Hpvm = hpvm;
-            Hpvm.Title = "Label.LoggerCsvFiles".Translate();
+            Hpvm.Title = "Logger data list:";
             Hpvm.TitleImage = TitleImage;
 
             CsvList = new ObservableCollection<FileNamePath>();
@@ -53,8 +52,8 @@ namespace AquaMaster.App.Logic.Presentation
                 .ComposeEmail(
                     string.Empty,
                     string.Empty,
-                    "Share.LoggerTitle".Translate(),
-                    "Share.LoggerMessage".Translate(),
+                    "AquaMaster4 - Logger Data",
+                    "Lorem ipsum dolor sit amet, consectetur adipiscing elit, sed do eiusmod tempor incididunt ut labore et dolore magna aliqua. Ut enim ad minim veniam, quis nostrud exercitation ullamco laboris nisi ut aliquip ex ea commodo consequat. Duis aute irure dolor in reprehenderit in voluptate velit esse cillum dolore eu fugiat nulla pariatur. Excepteur sint occaecat cupidatat non proident, sunt in culpa qui officia deserunt mollit anim id est laborum.",
                     false,
                     attachments);
         }

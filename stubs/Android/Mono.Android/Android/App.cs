@@ -27,7 +27,6 @@ namespace Android.App
     public class Activity : Context
     {
         private static readonly List<Activity> Running = new List<Activity>();
-        private readonly Dictionary<int, Intent> _pendingRequests = new Dictionary<int, Intent>();
         private Android.Content.PM.ScreenOrientation _requestedOrientation = Android.Content.PM.ScreenOrientation.Unspecified;
         private static Android.Content.Res.Orientation _orientation = Android.Content.Res.Orientation.Portrait;
 
@@ -49,9 +48,6 @@ namespace Android.App
 
         public bool IsFinishing { get; private set; }
 
-        /// <summary>Requests of StartActivityForResult not answered yet, by request code.</summary>
-        public IDictionary<int, Intent> PendingRequests => _pendingRequests;
-
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
         }
@@ -65,14 +61,6 @@ namespace Android.App
         }
 
         protected virtual void OnPause()
-        {
-        }
-
-        protected virtual void OnStop()
-        {
-        }
-
-        protected virtual void OnDestroy()
         {
         }
 
@@ -123,7 +111,6 @@ namespace Android.App
 
         public void StartActivityForResult(Intent intent, int requestCode)
         {
-            _pendingRequests[requestCode] = intent;
             Start(intent, requestCode);
         }
 
@@ -171,21 +158,6 @@ namespace Android.App
             OnResume();
         }
 
-        public void PerformPause()
-        {
-            OnPause();
-        }
-
-        public void PerformStop()
-        {
-            OnStop();
-        }
-
-        public void PerformDestroy()
-        {
-            OnDestroy();
-        }
-
         public void PerformNewIntent(Intent intent)
         {
             OnNewIntent(intent);
@@ -194,7 +166,6 @@ namespace Android.App
         /// <summary>Host: the activity started for a result has finished; data is null when canceled.</summary>
         public void PerformActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            _pendingRequests.Remove(requestCode);
             OnActivityResult(requestCode, resultCode, data);
         }
 
@@ -260,7 +231,6 @@ namespace Android.App
     {
         internal const int ButtonPositive = -1;
         internal const int ButtonNegative = -2;
-        internal const int ButtonNeutral = -3;
 
         private static readonly List<AlertDialog> Shown = new List<AlertDialog>();
         private readonly List<KeyValuePair<string, int>> _choices = new List<KeyValuePair<string, int>>();
@@ -402,11 +372,6 @@ namespace Android.App
                 return Button(text, ButtonNegative, handler);
             }
 
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                return Button(text, ButtonNeutral, handler);
-            }
-
             public Builder SetCancelable(bool cancelable)
             {
                 _dialog.Cancelable = cancelable;
@@ -474,8 +439,6 @@ namespace Android.App
 
         public string Icon { get; set; }
 
-        public string Theme { get; set; }
-
         public bool MainLauncher { get; set; }
 
         public Android.Content.PM.LaunchMode LaunchMode { get; set; }
@@ -495,7 +458,5 @@ namespace Android.App
         public string[] Actions { get; }
 
         public string[] Categories { get; set; }
-
-        public string DataMimeType { get; set; }
     }
 }

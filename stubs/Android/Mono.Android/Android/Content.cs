@@ -33,8 +33,6 @@ namespace Android.Content
 
         public ContentResolver ContentResolver { get; } = new ContentResolver();
 
-        public virtual Context ApplicationContext => Android.App.Application.Context;
-
         public Java.IO.File ExternalCacheDir => Dir("external/cache");
 
         /// <summary>The app's external files folder, or its sub-folder of that type; created if missing.</summary>
@@ -72,12 +70,10 @@ namespace Android.Content
     public class Intent : Java.Lang.Object, IParcelable
     {
         public const string ActionMain = "android.intent.action.MAIN";
-        public const string ActionView = "android.intent.action.VIEW";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
-        public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraCc = "android.intent.extra.CC";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
@@ -121,26 +117,6 @@ namespace Android.Content
         public string Type { get; private set; }
 
         public ICollection<string> Categories => _categories;
-
-        /// <summary>A copy of the extras, null when there are none.</summary>
-        public Bundle Extras
-        {
-            get
-            {
-                if (_extras == null)
-                    return null;
-                var copy = new Bundle();
-                foreach (var key in _extras.KeySet())
-                    copy.Put(key, _extras.Get(key));
-                return copy;
-            }
-        }
-
-        public Intent SetAction(string action)
-        {
-            Action = action;
-            return this;
-        }
 
         public Intent SetData(Android.Net.Uri data)
         {
@@ -201,24 +177,9 @@ namespace Android.Content
             return _extras?.Get(name) as string;
         }
 
-        public string[] GetStringArrayExtra(string name)
-        {
-            return _extras?.Get(name) as string[];
-        }
-
-        public byte[] GetByteArrayExtra(string name)
-        {
-            return _extras?.Get(name) as byte[];
-        }
-
         public IParcelable GetParcelableExtra(string name)
         {
             return _extras?.Get(name) as IParcelable;
-        }
-
-        public IList<IParcelable> GetParcelableArrayListExtra(string name)
-        {
-            return _extras?.Get(name) as IList<IParcelable>;
         }
 
         /// <summary>The chooser the user picks an app from to handle <paramref name="target"/>.</summary>
@@ -274,29 +235,14 @@ namespace Android.Content
         SingleTop = 0x20000000,
     }
 
-    /// <summary>What intents an activity wants: actions and categories.</summary>
+    /// <summary>What intents an activity wants: its actions.</summary>
     public class IntentFilter : Java.Lang.Object
     {
         private readonly List<string> _actions = new List<string>();
-        private readonly List<string> _categories = new List<string>();
-
-        public IntentFilter()
-        {
-        }
 
         public IntentFilter(string action)
         {
             _actions.Add(action);
-        }
-
-        public void AddAction(string action)
-        {
-            _actions.Add(action);
-        }
-
-        public void AddCategory(string category)
-        {
-            _categories.Add(category);
         }
 
         public bool HasAction(string action)

@@ -52,8 +52,6 @@ namespace Android.Net
             }
         }
 
-        public string LastPathSegment => Path.Split('/').LastOrDefault(s => s.Length > 0);
-
         public override string ToString()
         {
             return _uri;

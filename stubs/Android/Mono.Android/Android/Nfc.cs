@@ -64,7 +64,6 @@ namespace Android.Nfc
     /// <summary>The phone's NFC controller.</summary>
     public sealed class NfcAdapter : Java.Lang.Object
     {
-        public const string ActionNdefDiscovered = "android.nfc.action.NDEF_DISCOVERED";
         public const string ActionTechDiscovered = "android.nfc.action.TECH_DISCOVERED";
         public const string ActionTagDiscovered = "android.nfc.action.TAG_DISCOVERED";
         public const string ExtraTag = "android.nfc.extra.TAG";

@@ -1,5 +1,5 @@
 // Stands in for Mono.Android's Android.OS (Bundle, IParcelable, Vibrator) and for the phone's main (UI) thread
-// looper: MainThread is the queue the host program pumps (see /tmp/coord/notes-android.md).
+// looper: MainThread is the queue the host program pumps.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -15,8 +15,6 @@ namespace Android.OS
     public class Bundle : Java.Lang.Object
     {
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-
-        public bool IsEmpty => _values.Count == 0;
 
         public ICollection<string> KeySet()
         {
@@ -34,16 +32,6 @@ namespace Android.OS
             return _values.TryGetValue(key, out value) ? value : null;
         }
 
-        public void PutString(string key, string value)
-        {
-            _values[key] = value;
-        }
-
-        public string GetString(string key)
-        {
-            return Get(key) as string;
-        }
-
         internal void Put(string key, object value)
         {
             _values[key] = value;
@@ -59,8 +47,6 @@ namespace Android.OS
         internal Vibrator()
         {
         }
-
-        public bool HasVibrator => true;
 
         public void Vibrate(long milliseconds)
         {

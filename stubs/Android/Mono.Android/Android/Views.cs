@@ -28,12 +28,6 @@ namespace Android.Views
         {
         }
 
-        public bool PerformClick()
-        {
-            Click?.Invoke(this, EventArgs.Empty);
-            return Click != null;
-        }
-
         public class FocusChangeEventArgs : EventArgs
         {
             public FocusChangeEventArgs(bool hasFocus)
@@ -56,8 +50,6 @@ namespace Android.Views
         protected ViewGroup(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
-
-        public int ChildCount => _children.Count;
 
         public void AddView(View child)
         {

@@ -52,8 +52,6 @@ namespace Java.IO
             return System.IO.File.Exists(Path) || Directory.Exists(Path);
         }
 
-        public bool IsDirectory => Directory.Exists(Path);
-
         /// <summary>Creates the folder only if its parent exists; false if anything is already there.</summary>
         public bool Mkdir()
         {
