@@ -53,10 +53,11 @@ namespace AqmAppsCommon.Droid
 
         private void ShowTimePicker()
         {
-            // The dialog is created once with the time current at that moment; later changes to
-            // Element.Time do not update it, so it reopens on the first time.
+            // The dialog is created once; each later opening starts it on the current Element.Time.
             if (dialog == null)
                dialog = new TimePickerDialog(global::Xamarin.Forms.Forms.Context, this, Element.Time.Hours, Element.Time.Minutes, true);
+            else
+               dialog.UpdateTime(Element.Time.Hours, Element.Time.Minutes);
             dialog.Show();
         }
 

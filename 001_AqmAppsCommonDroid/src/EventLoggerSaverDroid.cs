@@ -28,9 +28,15 @@ namespace AqmAppsCommon.Droid
                     file.Mkdir();
 
                     var writer = new FileWriter(file);
-                    writer.Write(content);
-                    writer.Flush();
-                    writer.Close();
+                    try
+                    {
+                        writer.Write(content);
+                        writer.Flush();
+                    }
+                    finally
+                    {
+                        writer.Close();
+                    }
                 }
 
                 Toast.MakeText(Application.Context, $"Nfc dump : {file.AbsolutePath}", ToastLength.Long).Show();

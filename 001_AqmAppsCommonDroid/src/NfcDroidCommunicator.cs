@@ -102,9 +102,10 @@ namespace AqmAppsCommon.Droid
 
         private async void Feed()
         {
-            // The loop ends once the tag disconnects or InitializedSuccessfuly is cleared. The
-            // IsoDep is then disposed.
-            while (IsConnected && InitializedSuccessfuly)
+            // The loop serves the tag connected when it started: it ends once that tag disconnects,
+            // another tag replaces it or InitializedSuccessfuly is cleared. Its IsoDep is then disposed.
+            var isoDep = IsoDep;
+            while (IsConnected && InitializedSuccessfuly && isoDep == IsoDep)
             {
                 if (_toSend.Any())
                 {
@@ -137,13 +138,15 @@ namespace AqmAppsCommon.Droid
             try
             {
                 // Errors while disposing are swallowed so that a tag already gone does not throw.
-                IsoDep.Dispose();
+                isoDep.Dispose();
             }
             catch (Exception)
             {
             }
 
-            _messenger.Publish(new NfcConnectionStateEvent(this, false));
+            // A tag that replaced this one is still connected.
+            if (isoDep == IsoDep)
+                _messenger.Publish(new NfcConnectionStateEvent(this, false));
         }
 
         /// <summary>

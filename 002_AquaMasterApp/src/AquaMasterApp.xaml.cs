@@ -59,10 +59,10 @@ namespace AquaMaster.App
 
 			var dateLabel = new Label ();
 			dateLabel.Margin = new Thickness (5, 0, 0, 0);
-			// With PositionProportional only X and Y are fractions of the layout; width and height
-			// stay in absolute units.
+			// With All, width and height are fractions of the layout too: a quarter of its width
+			// and half its height.
 			AbsoluteLayout.SetLayoutBounds (dateLabel, new Rectangle (0, 0.25, 0.25, 0.5));
-			AbsoluteLayout.SetLayoutFlags (dateLabel, AbsoluteLayoutFlags.PositionProportional);
+			AbsoluteLayout.SetLayoutFlags (dateLabel, AbsoluteLayoutFlags.All);
 			dateLabel.Style = (Style)Resources ["WhiteValueStyle"];
 			dateLabel.SetBinding (Label.TextProperty, "Date");
 			layout.Children.Add (dateLabel);

@@ -20,7 +20,10 @@ namespace AquaMaster.Tests
                 // Flow group: 1 Flow unit (picker), 2 Flow range maximum, 3 Damping (0..60), 4 Low flow cut-off.
                 var output = host.Run("AgreedCommand", "tap", "NavigateCommand 1", "Flow",
                     "ic_edit 2", "set entry 45", "ic_save", "ic_edit 3", "set entry 99", "ic_save",
-                    "ic_edit 4", "set entry 1", "ic_save", "ic_delete 3", "icon_menu_scan");
+                    "ic_edit 4", "set entry 1", "ic_save", "ic_delete 3", "NavigateCommand 0", "icon_menu_scan", "NavigateCommand 1",
+                    "icon_menu_scan");
+                // The scan control shows on the configuration tab only.
+                Assert.Contains("no command or button icon_menu_scan on this page", output);
                 var edited = Host.LastScreen(output);
                 Assert.Contains("label: Flow range maximum\n  label: 30.00\n  label: 45\n  label: Damping [s]\n  label: 2.0\n  label: 99\n"
                     + "  label: Low flow cut-off\n  label: 0.50\n  label: Totalizer", edited);

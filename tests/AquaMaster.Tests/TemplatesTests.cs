@@ -23,7 +23,7 @@ namespace AquaMaster.Tests
 
                 var applied = host.Run("NavigateCommand 1", "Gpvm.ActionCommand SHOW_MENU", "Load from template", "Plant A",
                     "Gpvm.ActionCommand SHOW_MENU", "Save as template", "Gpvm.ActionCommand SHOW_MENU", "Load from template", "Aqm4_FT-101_2", "Flow");
-                Assert.Contains("answer with one of: Plant A | Aqm4_FT-101_2 | Aqm4_FT-101_2", applied);
+                Assert.Contains("answer with one of: Plant A | Aqm4_FT-101_2 | Aqm4_FT-101_3", applied);
                 Assert.DoesNotContain("the app threw", applied);
                 Assert.Contains("label: Flow range maximum\n  label: 30.00\n  label: 45.00\n  label: Damping", Host.LastScreen(applied));
             }

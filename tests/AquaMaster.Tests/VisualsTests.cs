@@ -8,21 +8,24 @@ using System.Threading;
 using AquaMaster.App.Logic.Presentation;
 using AquaMaster.App.POs;
 using AquaMaster.App.Services.ConfigTemplateRepository;
+using AquaMaster.App.Visuals.Controls;
 using AquaMaster.App.Visuals.Helpers;
 using AquaMaster.App.Visuals.Pages;
 using AquaMaster.Core.Helpers;
+using AquaMaster.Core.Logger;
 using AquaMaster.Core.Services.Language;
 using AquaMasterDevice;
 using Autofac;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Core.Views;
 using MvvmCross.Forms.Presenters;
+using Telerik.XamarinForms.Chart;
 using Xamarin.Forms;
 using Xunit;
 
 namespace AquaMaster.Tests
 {
-    /// <summary>Converters, the repeater, the app's resources and its pages, in the started app.</summary>
+    /// <summary>Converters, the repeater, the logger chart, the app's resources and its pages, in the started app.</summary>
     [Collection("InProcess")]
     public class VisualsTests
     {
@@ -76,6 +79,31 @@ namespace AquaMaster.Tests
                 repeater.ItemsSource = new ObservableCollection<ShellItemDefinition> { Tab("E") };
                 tabs.Add(Tab("F"));
                 Assert.Equal("E", shown());
+            });
+        }
+
+        [Fact]
+        public void TheLoggerChartDrawsFourSeriesAndStepsItsAxisByAtLeastAMinute()
+        {
+            // Four quantities logged every 30 seconds: the fourth line takes the first colour again.
+            var data = new LoggerData();
+            for (var s = 0; s < 4; s++)
+            {
+                data.Series.Add(new Series(3) { Name = "Quantity " + s });
+                for (var r = 0; r < 3; r++)
+                    data.Series[s].Records.Add(new AquaMaster.Core.Logger.Record
+                        { Time = new DateTime(2026, 1, 1, 6, 0, 0).AddSeconds(30 * r), Value = (double)r });
+            }
+
+            _phone.Run(() =>
+            {
+                var view = new ChartView { LoggerData = data };
+                view.Layout(new Rectangle(0, 0, 400, 300));
+                var chart = ((Grid)view.Content).Children.OfType<RadCartesianChart>().Single();
+                Assert.Equal(4, chart.Series.Count);
+                Assert.Equal(((LineSeries)chart.Series[0]).Stroke, ((LineSeries)chart.Series[3]).Stroke);
+                var axis = (DateTimeContinuousAxis)chart.HorizontalAxis;
+                Assert.Equal((TimeInterval.Minute, 1d), (axis.MajorStepUnit, axis.MajorStep));
             });
         }
 

@@ -298,7 +298,7 @@ namespace AquaMaster.App.Helpers
             }
             catch
             {
-                return result;
+                return null;
             }
             return result;
         }

@@ -167,13 +167,14 @@ namespace AquaMaster.App.Logic.Parts
                                 errorMessage.Append(groupItem.ItemTitle.Translate() + " - " + GetErrorType(frame) +
                                                     "\n");
                                 // Each matched frame is removed, so it is reported once even if
-                                // several group items point at the same data object; the list
-                                // shrinks across arrivals.
+                                // several group items point at the same data object.
                                 _errors.Remove(frame);
                             }
                         }
                     }
                 }
+                // The errors are reported on this arrival only; frames that matched no setting go too.
+                _errors.Clear();
                 
                 // Short pause before the dialog, then the dialog is raised on the UI thread
                 // because the event may arrive on another thread.

@@ -208,9 +208,12 @@ namespace AquaMaster.App.Logic.Presentation
         private void SaveAsTemplateAction()
         {
             // The name counts existing templates, e.g. device "X" with 3 stored templates gives
-            // "X_3"; after a deletion the count can repeat an existing name.
+            // "X_3"; after a deletion the count can repeat an existing name, and the next free
+            // number is taken instead.
             var templateName = string.Format("{0}_{1}", _currentDevice.AmDevice.CurrentDeviceInfo.DeviceName,
                 _templateRepository.GetAll().Count());
+            for (var number = _templateRepository.GetAll().Count() + 1; _templateRepository.Read(templateName) != null; number++)
+                templateName = string.Format("{0}_{1}", _currentDevice.AmDevice.CurrentDeviceInfo.DeviceName, number);
             _templateRepository.Upsert(new ConfigTemplate
             {
                 Id = System.Guid.NewGuid(),

@@ -22,6 +22,7 @@ namespace AquaMaster.App.Services.ConfigTemplateRepository
         private const string ConfigTemplatesFileId = "configTemplates.tpl";
 
         private List<ConfigTemplate> _templates;
+        private bool _readFailed;
 
         public ConfigTemplateRepository(IPersistentStore persistentStore, IFileContentEncryptor fileEncryption)
         {
@@ -30,8 +31,8 @@ namespace AquaMaster.App.Services.ConfigTemplateRepository
         }
 
         /// <summary>
-        /// Loads the list only once per reset. A read or decrypt failure gives an empty list, so a
-        /// later write replaces the stored file with that empty list.
+        /// Loads the list only once per reset. A read or decrypt failure gives an empty list, which
+        /// is never written over the stored file.
         /// </summary>
         private void EnsureTemplatesLoaded()
         {
@@ -45,15 +46,19 @@ namespace AquaMaster.App.Services.ConfigTemplateRepository
                 _templates = data != null && data.Length > 0
                     ? _fileEncryption.Decrypt<List<ConfigTemplate>>(data)
                     : new List<ConfigTemplate>();
+                _readFailed = false;
             }
             catch
             {
                 _templates = new List<ConfigTemplate>();
+                _readFailed = true;
             }
         }
 
         private void SynchronizeTemplates()
         {
+            if (_readFailed)
+                throw new InvalidOperationException("The stored templates could not be read.");
             var data = _fileEncryption.Encrypt(_templates);
             _persistentStore.WriteToFile(ConfigTemplatesFileId, data);
         }

@@ -100,7 +100,7 @@ namespace AquaMaster.App.Visuals.Controls
             var axis = Chart.HorizontalAxis as DateTimeContinuousAxis;
 
             // Only the whole part of the step in the chosen unit is kept, so a step of 1 day 20
-            // hours becomes a major step of 1 day.
+            // hours becomes a major step of 1 day; a step under a minute becomes 1 minute.
             if (timeStep > TimeSpan.FromDays(1))
             {
                 axis.MajorStepUnit = TimeInterval.Day;
@@ -111,13 +111,13 @@ namespace AquaMaster.App.Visuals.Controls
             {
                 axis.MajorStepUnit = TimeInterval.Hour;
                 axis.LabelFormatter = new ChartDateLabelFormatter("HH:mm dd/MM/yy");
-                axis.MajorStep = timeStep.Hours;
+                axis.MajorStep = (int)timeStep.TotalHours;
             }
             else
             {
                 axis.MajorStepUnit = TimeInterval.Minute;
                 axis.LabelFormatter = new ChartDateLabelFormatter("HH:mm:ss dd/MM/yy");
-                axis.MajorStep = timeStep.Minutes;
+                axis.MajorStep = Math.Max(1, (int)timeStep.TotalMinutes);
             }
 
 
@@ -130,8 +130,8 @@ namespace AquaMaster.App.Visuals.Controls
 
         private void InitializeColors()
         {
-            // The palette has only three entries, and each series takes the next one in order, so
-            // more than three series run past the array.
+            // The palette has only three entries; each series takes the next one in order, and a
+            // fourth series starts again at the first.
             _colorSheme = new[]
             {
                 (Color)Application.Current.Resources["ChartColorSeries1"],
@@ -172,7 +172,7 @@ namespace AquaMaster.App.Visuals.Controls
                 // Legend entries are added in series order with the same colour index, so each
                 // label lines up with its line.
                 AddLegendLabel(colorCounter, $"{serieData.Name} [ {serieData.Units} ]");
-                colorCounter++;
+                colorCounter = (colorCounter + 1) % _colorSheme.Length;
             }
         }
 

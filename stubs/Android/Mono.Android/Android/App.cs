@@ -413,6 +413,12 @@ namespace Android.App
             Message = _time.ToString(@"hh\:mm");
         }
 
+        public void UpdateTime(int hourOfDay, int minuteOfHour)
+        {
+            _time = new TimeSpan(hourOfDay, minuteOfHour, 0);
+            Message = _time.ToString(@"hh\:mm");
+        }
+
         public override bool Choose(string text)
         {
             var time = _time;
