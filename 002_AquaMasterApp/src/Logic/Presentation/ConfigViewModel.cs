@@ -212,7 +212,8 @@ namespace AquaMaster.App.Logic.Presentation
             // number is taken instead.
             var templateName = string.Format("{0}_{1}", _currentDevice.AmDevice.CurrentDeviceInfo.DeviceName,
                 _templateRepository.GetAll().Count());
-            for (var number = _templateRepository.GetAll().Count() + 1; _templateRepository.Read(templateName) != null; number++)
+            var names = _templateRepository.GetAll().Select(t => t.Name).ToList();
+            for (var number = names.Count + 1; names.Contains(templateName); number++)
                 templateName = string.Format("{0}_{1}", _currentDevice.AmDevice.CurrentDeviceInfo.DeviceName, number);
             _templateRepository.Upsert(new ConfigTemplate
             {
