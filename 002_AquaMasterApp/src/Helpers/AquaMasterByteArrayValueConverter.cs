@@ -350,6 +350,9 @@ namespace AquaMaster.App.Helpers
 
         public static int GetHexVal(char hex)
         {
+            if (!Uri.IsHexDigit(hex))
+                throw new Exception("The binary key cannot have a character that is not a hex digit");
+
             var val = (int)hex;
             // ASCII math: digits below 58 subtract 48, upper case below 97 subtracts 55, lower
             // case subtracts 87; e.g. 'F' is 70 - 55 = 15.

@@ -32,7 +32,7 @@ namespace AquaMaster.App.POs
 
         /// <summary>
         /// A loaded template replaces the pending edit on every item; items whose template value
-        /// equals the shown value keep their current edit text.
+        /// equals the shown value show no edit text.
         /// </summary>
         private void TemplateLoaded(TemplateLoadedEvent templateLoadedEvent)
         {

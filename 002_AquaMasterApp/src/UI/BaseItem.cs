@@ -126,10 +126,10 @@ namespace AquaMaster.App.UI
             var valueString = AquaMasterByteArrayValueConverter.BytesToString(value?.Value, Value.DataType, BitPosition, Value.Precision);
             valueString = AquaMasterByteArrayValueConverter.GetEnum(valueString, Value.EnumTableName);
 
-            // If the edited value equals the shown value, no separate edit text is set. An earlier
-            // edit text is left unchanged in that case.
+            // If the edited value equals the shown value, no separate edit text is set, and an
+            // earlier edit text is cleared.
             if (ValueText == valueString)
-                return;
+                valueString = string.Empty;
 
             EditedValueText = valueString;
             RaiseAllPropertiesChanged();

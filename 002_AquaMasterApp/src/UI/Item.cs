@@ -203,6 +203,7 @@ namespace AquaMaster.App.UI
         {
             IsEditMode = false;
             EditedValueText = _startingModification;
+            RaisePropertyChanged(() => ShowEditedValue);
         }
 
         #endregion

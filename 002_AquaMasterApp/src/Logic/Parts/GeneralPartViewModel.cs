@@ -124,8 +124,7 @@ namespace AquaMaster.App.Logic.Parts
         
 
         /// <summary>
-        /// Errors from the most recent send that reported any; a send with no errors leaves the
-        /// previous list in place.
+        /// Errors from the most recent send; a send with no errors leaves none.
         /// </summary>
         private List<Core.Communication.DOAP.DoapFrame> _errors;
 
@@ -136,6 +135,10 @@ namespace AquaMaster.App.Logic.Parts
             if (obj.Errors != null && obj.Errors.Any())
             {
                 _errors = obj.Errors;
+            }
+            else
+            {
+                _errors = null;
             }
         }
 

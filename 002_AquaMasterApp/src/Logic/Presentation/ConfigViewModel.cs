@@ -273,6 +273,8 @@ namespace AquaMaster.App.Logic.Presentation
                 var securityVariable = _currentDevice.AmDevice.GetSecurityFeature();
                 aquaMasterPO.Populate(_currentDevice.AmDevice, securityVariable, _currentDevice.ConfigPage.PageItemsGroups);
             }
+            // A build that ran meanwhile has set an object that this one replaces, so it is released.
+            AquaMasterPo?.Dispose();
             return aquaMasterPO;
         }
     }

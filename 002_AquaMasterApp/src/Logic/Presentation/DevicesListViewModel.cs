@@ -141,7 +141,7 @@ namespace AquaMaster.App.Logic.Presentation
                 {
                     new EmailAttachment
                     {
-                        ContentType = "text/txt",
+                        ContentType = "text/plain",
                         FileName = "nfc_readout",
                         Content = new[] {_eventLogger.Dump()}
                     }

@@ -75,6 +75,8 @@ namespace AquaMaster.App.Logic.Presentation
                 DeviceValue userLevel = _currentDevice.AmDevice.GetSecurityFeature();
                 po.Populate(_currentDevice.AmDevice, userLevel, _currentDevice.DiagnosticPage.PageItemsGroups);
             }
+            // A build that ran meanwhile has set an object that this one replaces, so it is released.
+            AquaMasterPo?.Dispose();
             return po;
         }
 
@@ -131,7 +133,7 @@ namespace AquaMaster.App.Logic.Presentation
                 {
                     new EmailAttachment()
                     {
-                         ContentType = "text/xml",
+                         ContentType = "text/csv",
                          FileName = $"Diagnostic Values -<{_currentDevice.AmDevice.CurrentDeviceInfo.DeviceTag}_{date}>.csv",
                          Content = list.ToArray()
                     }

@@ -172,6 +172,7 @@ namespace AquaMaster.App.Logic.Presentation
                     ? "App.FirmwareDownload.FinishedMessage".Translate()
                     : "App.FirmwareDownload.FailedMessage".Translate();
                 IsStopped = true;
+                DownloadInProgress = false;
                 BtnCloseLabel = "Label.Common.Close".Translate();
             });
         }

@@ -355,9 +355,9 @@ namespace AquaMaster.App.Logic.Presentation
 	        }
 	        set
 	        {
-	            // Stores into _fromTime, the same field the FromTime setter uses; the value that
-	            // counts is written to _toHolder on the next line.
-	            this.SetProperty(ref _fromTime, value);
+	            // _toTime only raises the change; the value that counts is written to _toHolder on
+	            // the next line.
+	            this.SetProperty(ref _toTime, value);
 	            _toHolder = new DateTime(_toHolder.Year, _toHolder.Month, _toHolder.Day, value.Hours, value.Minutes, 0);
             }
 	    }

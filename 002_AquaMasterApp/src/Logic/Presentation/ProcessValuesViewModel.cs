@@ -136,8 +136,7 @@ namespace AquaMaster.App.Logic.Presentation
                     {
                         new EmailAttachment()
                         {
-                            // The attachment is named .csv but sent with the XML content type.
-                            ContentType = "text/xml",
+                            ContentType = "text/csv",
                             FileName = string.Format("Process Values - <{0}_{1}>.csv",
                                 _currentDevice.AmDevice.CurrentDeviceInfo.DeviceTag, now),
                             Content = csvFormatted.ToArray()
@@ -162,6 +161,8 @@ namespace AquaMaster.App.Logic.Presentation
                 var securityVariable = _currentDevice.AmDevice.GetSecurityFeature();
                 aquaMasterPO.Populate(_currentDevice.AmDevice, securityVariable, _currentDevice.PVPage.PageItemsGroups);
             }
+            // A build that ran meanwhile has set an object that this one replaces, so it is released.
+            AquaMasterPo?.Dispose();
             return aquaMasterPO;
         }
     }

@@ -39,11 +39,15 @@ namespace AquaMaster.App.Visuals.Controls
 			}
 		}
 
+		// Counts the loops started; a loop ends once a later one has started.
+		private int _animationRun;
+
 		async void StatAnimation()
 		{
-			Task.Run(async () =>
+			var run = ++_animationRun;
+			Device.BeginInvokeOnMainThread(async () =>
 				 {
-					 while (IsVisible)
+					 while (IsVisible && run == _animationRun)
 					 {
 						 await Image.FadeTo(opacity: 0, length: 1500);
 						 // Hiding cancels the current fade, so visibility is checked again before

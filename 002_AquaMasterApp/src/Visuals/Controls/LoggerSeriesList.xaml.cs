@@ -12,7 +12,7 @@ namespace AquaMaster.App.Visuals.Controls
     public partial class LoggerSeriesList : ContentView
     {
         public static readonly BindableProperty LoggerDataProperty =
-       BindableProperty.Create("LoggerData", typeof(LoggerData), typeof(ChartView), null, BindingMode.OneWay, null, LoggerSeriesUpdated);
+       BindableProperty.Create("LoggerData", typeof(LoggerData), typeof(LoggerSeriesList), null, BindingMode.OneWay, null, LoggerSeriesUpdated);
 
 
 
