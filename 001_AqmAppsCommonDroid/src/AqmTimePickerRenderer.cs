@@ -1,11 +1,9 @@
 namespace AqmAppsCommon.Droid
 {
     using System;
-    using AqmAppsCommon;
     using Android.App;
     using Xamarin.Forms;
     using Xamarin.Forms.Platform.Android;
-    using AqmAppsCommon.Droid;
     using Android.Widget;
     using Android.Graphics;
     using Android.Views;
@@ -71,10 +69,9 @@ namespace AqmAppsCommon.Droid
 
         public void OnTimeSet(Android.Widget.TimePicker view, int hourOfDay, int minute)
         {
-            var time = new System.TimeSpan(hourOfDay, minute, 0);
             // SetValue raises the property change, which in turn refreshes Control.Text as
             // "hh:mm", for example 7:05 as "07:05".
-            Element.SetValue(TimePicker.TimeProperty, time);
+            Element.SetValue(TimePicker.TimeProperty, new TimeSpan(hourOfDay, minute, 0));
         }
     }
 }

@@ -1,6 +1,5 @@
 namespace AqmAppsCommon.Droid
 {
-    using AqmAppsCommon.Droid;
     using Android.Graphics;
     using Android.Widget;
     using Xamarin.Forms;
@@ -15,7 +14,7 @@ namespace AqmAppsCommon.Droid
         private static bool _fontsLoaded;
         private static Typeface _fontLt;
         private static Typeface _fontmd;
-        private static Typeface _fontbg;
+        private static Typeface _fontbd;
 
         public static void Initialize()
         {
@@ -30,7 +29,7 @@ namespace AqmAppsCommon.Droid
 
             _fontLt = Typeface.CreateFromAsset(Xamarin.Forms.Forms.Context.Assets, "HelveticaNeueETPro-45Lt.ttf");
             _fontmd = Typeface.CreateFromAsset(Xamarin.Forms.Forms.Context.Assets, "HelveticaNeueETPro-65Md.ttf");
-            _fontbg = Typeface.CreateFromAsset(Xamarin.Forms.Forms.Context.Assets, "HelveticaNeueETPro-75Bd.ttf");
+            _fontbd = Typeface.CreateFromAsset(Xamarin.Forms.Forms.Context.Assets, "HelveticaNeueETPro-75Bd.ttf");
             _fontsLoaded = true;
         }
 
@@ -52,8 +51,8 @@ namespace AqmAppsCommon.Droid
             // reflection; a missing property throws here, since nothing catches it.
             if (view is MasterDetailPageRenderer)
             {
-                var propertyInfo = ((global::Android.Views.ViewGroup)view).GetChildAt(0);
-                propertyInfo.GetType().GetProperty("TopPadding").SetValue(propertyInfo, 0);
+                var firstChild = ((global::Android.Views.ViewGroup)view).GetChildAt(0);
+                firstChild.GetType().GetProperty("TopPadding").SetValue(firstChild, 0);
             }
 
             var button = view as global::Android.Widget.Button;

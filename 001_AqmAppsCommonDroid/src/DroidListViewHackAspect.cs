@@ -1,7 +1,6 @@
 namespace AqmAppsCommon.Droid
 {
     using Android.Widget;
-    using AqmAppsCommon.Droid;
     using Xamarin.Forms;
 
 

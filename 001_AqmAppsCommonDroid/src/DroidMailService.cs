@@ -65,8 +65,8 @@ namespace AqmAppsCommon.Droid
                     // Names without an extension get ".txt", for example "log" becomes "log.txt";
                     // a file of the same name in the external cache is overwritten.
                     var file = Path.HasExtension(emailAttachment.FileName)
-                                 ? new File(global::Android.App.Application.Context.ExternalCacheDir, @emailAttachment.FileName)
-                                 : new File(global::Android.App.Application.Context.ExternalCacheDir, @emailAttachment.FileName + FileExtension);
+                                 ? new File(global::Android.App.Application.Context.ExternalCacheDir, emailAttachment.FileName)
+                                 : new File(global::Android.App.Application.Context.ExternalCacheDir, emailAttachment.FileName + FileExtension);
 
                     // Content is written as UTF-16, so a reader of the attachment needs that
                     // encoding.

@@ -20,8 +20,8 @@ namespace AqmAppsCommon.Droid
 
 	    static DroidPersistentStore()
 	    {
-            var sdCardPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-	        FolderPath = Path.Combine(sdCardPath, AppName);
+            var appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+	        FolderPath = Path.Combine(appDataPath, AppName);
 	    }
 
 	    public void WriteToFile(string fileId, byte[] dataBytes)
@@ -43,7 +43,7 @@ namespace AqmAppsCommon.Droid
                 return null;
             }
 
-            var filePath = Path.Combine(FolderPath, fileId); ;
+            var filePath = Path.Combine(FolderPath, fileId);
             if (!File.Exists(filePath))
 		    {
                 return null;
@@ -111,8 +111,7 @@ namespace AqmAppsCommon.Droid
 
         public Task<string> ReadFile(string path)
         {
-            var readAllText = File.ReadAllText(path);
-            return Task.FromResult(readAllText);
+            return Task.FromResult(File.ReadAllText(path));
         }
 
         private static FileStream CreateFileStream(string filePath)
@@ -130,8 +129,8 @@ namespace AqmAppsCommon.Droid
 
         private string GetDdfFolderPath()
         {
-            var sdCardPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-            return Path.Combine(sdCardPath, DdfFolder);
+            var documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            return Path.Combine(documentsPath, DdfFolder);
         }
 
         public string GetDdfFilePath(string fileName)

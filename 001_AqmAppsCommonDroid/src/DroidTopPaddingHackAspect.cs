@@ -1,4 +1,3 @@
-using AqmAppsCommon.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
@@ -25,12 +24,12 @@ namespace AqmAppsCommon.Droid
             var master = e.NativeView as MasterDetailPageRenderer;
             if (master != null)
             {
-                var propertyInfo = master.GetChildAt(0);
+                var firstChild = master.GetChildAt(0);
                 // A child without a TopPadding property makes GetProperty return null; the
                 // resulting exception is caught and the padding is left as it is.
                 try
                 {
-                    propertyInfo.GetType().GetProperty("TopPadding").SetValue(propertyInfo, 0);
+                    firstChild.GetType().GetProperty("TopPadding").SetValue(firstChild, 0);
                 }
                 catch
                 {

@@ -20,7 +20,7 @@ namespace AqmAppsCommon.Droid
                 {
                     root.Mkdirs();
                 }
-                var file = new Java.IO.File(root, fileName);
+                var file = new File(root, fileName);
                 // An existing file of that name is kept unchanged and its path is still shown.
                 if (!file.Exists())
                 {

@@ -7,6 +7,7 @@ using Android.Nfc;
 using Android.Nfc.Tech;
 using AquaMaster.Core.Communication.DOAP;
 using AquaMaster.Core.Communication.Infrastructure;
+using AquaMaster.Core.Encryption;
 using AquaMaster.Core.EventLogger;
 using AquaMaster.Core.EventLogger.Messages;
 using AquaMaster.Core.Events.Logic;
@@ -86,7 +87,7 @@ namespace AqmAppsCommon.Droid
                 IsoDep.SetTimeout(NfcSettings.Timeout);
                 // Nothing is known of the device yet: block 0 without frames, blank id and key.
                 var header = new Record1(Record1.ORIGINATOR_PHONE, 0, 0, new byte[16]);
-                var request = new NfcContents(header, new Record2(header, 0, 0), new byte[16]);
+                var request = new NfcContents(header, new Record2(header, 0, 0), new byte[DoapEncryptor.KeyLength]);
                 zeroBlock = IsoDep.Transceive(request.ToRawBytes());
             }
             catch (Exception e)
@@ -167,27 +168,27 @@ namespace AqmAppsCommon.Droid
 
         private bool ParseValue(byte[] data)
         {
-            if (data != null && data != null && data.Any())
+            if (data != null && data.Any())
             {
                 // The reply is first decoded with a blank 16-byte key only to read the device id,
                 // which is needed to look up the stored password.
-                var deviceId = new NfcContents(data, new byte[16]).DeviceId.ToString();
-                var o = _deviceRepository.GetAll().SingleOrDefault(e => e.DeviceId == deviceId);
+                var deviceId = new NfcContents(data, new byte[DoapEncryptor.KeyLength]).DeviceId.ToString();
+                var device = _deviceRepository.GetAll().SingleOrDefault(e => e.DeviceId == deviceId);
                 // Unknown devices, and known ones whose PasswordType is Normal, are decoded with
                 // the master password.
-                var password = o != null ? o.Password : Settings.MasterPassword;
-                if (o != null)
-                    if (o.PasswordType == AquaMaster.Core.Helpers.PasswordType.Normal)
+                var password = device != null ? device.Password : Settings.MasterPassword;
+                if (device != null)
+                    if (device.PasswordType == AquaMaster.Core.Helpers.PasswordType.Normal)
                         password = Settings.MasterPassword;
                 var contents =
-                    new NfcContents(data, password.Length == 16 ? password : new byte[16]);
+                    new NfcContents(data, password.Length == DoapEncryptor.KeyLength ? password : new byte[DoapEncryptor.KeyLength]);
                 // Replies whose originator is not 'D' are dropped unlogged.
                 if (contents.Originator != 'D') return true;
 
                 _eventLogger.Log(new NfcContentsMessage(contents));
                 if (contents.CrcMismatch)
                 {
-                    if (o == null)
+                    if (device == null)
                         _messenger.Publish(new DeviceArrivedEvent(this, deviceId, "AquaMaster4", null));
                     if (Settings.UseFactoryResetOperations)
                     {
@@ -229,7 +230,7 @@ namespace AqmAppsCommon.Droid
             _lastMessage = new NfcMessage {NfcContents = contents, Timeout = NfcSettings.Timeout};
         }
 
-        public void Write(NfcContents contents, int responseTimeout = 500)
+        public void Write(NfcContents contents, int responseTimeout = NfcSettings.DefaultTimeout)
         {
             _toSend.Enqueue(new NfcMessage {NfcContents = contents, Timeout = responseTimeout});
         }
