@@ -23,7 +23,7 @@ namespace AquaMaster.App.Helpers
         /// bitPosition 100 means no bit selected; precision sets the N format digits for float and
         /// double only.
         /// </summary>
-        public static string BytesToString(byte[] byteVal, string dataType, byte bitPosition = 100, byte precision = 002)
+        public static string BytesToString(byte[] byteVal, string dataType, byte bitPosition = 100, byte precision = 2)
         {
             try
             {
@@ -176,12 +176,11 @@ namespace AquaMaster.App.Helpers
                 }
                 if (dataType == AquaMaster.valueDataType.AmDataTypeAbsTimeInSeconds.ToString())
                 {
-                    var hexString = val;
                     var date = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                     // Reverses BytesToString: hex DateTime binary back to whole seconds since
                     // 1970, which must fit in a UInt32.
-                    var dateToUse = (DateTime.FromBinary(Convert.ToInt64(hexString, 16)) - date).TotalSeconds;
-                    return BitConverter.GetBytes(Convert.ToUInt32(dateToUse));
+                    var seconds = (DateTime.FromBinary(Convert.ToInt64(val, 16)) - date).TotalSeconds;
+                    return BitConverter.GetBytes(Convert.ToUInt32(seconds));
                 }
 
             }
@@ -309,14 +308,14 @@ namespace AquaMaster.App.Helpers
         public static string BytearrayToString(this byte[] byteArray)
         {
             var output = new StringBuilder("{");
-            var isFirst = false;
+            var afterFirst = false;
             foreach (byte b in byteArray)
             {
-                if (isFirst)
+                if (afterFirst)
                 {
                     output.Append(", ");
                 }
-                else isFirst = true;
+                else afterFirst = true;
                 output.Append(b);
             }
             output.Append("}");

@@ -23,10 +23,10 @@ namespace AquaMaster.App.Communication.FirmwareUpload
 
         public static NfcContents FirmwareUploadInitializeContents(FirmwareUploadContext context)
         {
-            DoapFrame[] onl = 
+            DoapFrame[] frames = 
                 new DoapFrame[] { new DoapFrame(0x40, FirmwareDownloadSubSystem, FirmwareDownloadStartDataObjectIndex, new byte[0]) };
 
-            return ContentsToSend(context, onl);
+            return ContentsToSend(context, frames);
         }
 
         public static NfcContents FirmwareUploadPacketContents(FirmwareUploadContext context)
@@ -37,18 +37,18 @@ namespace AquaMaster.App.Communication.FirmwareUpload
 
         public static NfcContents FirmwareUploadEndValidationContents(FirmwareUploadContext context)
         {
-            DoapFrame[] onl = 
+            DoapFrame[] frames = 
                 new DoapFrame[] { new DoapFrame(0x40, FirmwareDownloadSubSystem, FirmwareDownloadValidateDataObjectIndex) };
 
-            return ContentsToSend(context, onl);
+            return ContentsToSend(context, frames);
         }
 
         public static NfcContents FirmwareUploadApplyAndRestartContents(FirmwareUploadContext context)
         {
-            DoapFrame[] onl = 
+            DoapFrame[] frames = 
                 new DoapFrame[] { new DoapFrame(0x40, FirmwareDownloadSubSystem, FirmwareDownloadUpdateAndRestartDataObjectIndex) };
 
-            return ContentsToSend(context, onl);
+            return ContentsToSend(context, frames);
         }
 
         private static NfcContents ContentsToSend(FirmwareUploadContext context, DoapFrame[] frames)

@@ -21,7 +21,7 @@ namespace AquaMaster.App.Communication.Handshake
         {
             if (data.Contents.BlockNumber != Context.CurrentBlock)
             {
-                throw new System.Exception("App.Error.UnexpectedData".Translate());
+                throw new Exception("App.Error.UnexpectedData".Translate());
             }
 
             Context.CollectedFrames.AddRange(data.Contents.DoapFrames);

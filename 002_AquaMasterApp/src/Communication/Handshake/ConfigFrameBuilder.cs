@@ -18,11 +18,11 @@ namespace AquaMaster.App.Communication.Handshake
         public static NfcContents CreateConfigUploadContents(List<DeviceValue> editedConfigValues, NfcContents zeroBlock, byte[] iv, byte[] password)
         {
             DoapFrame[] doapFrames = CreateDoapFrames(editedConfigValues);
-            Record1 zb = new Record1(Record1.ORIGINATOR_PHONE, zeroBlock.DeviceType, zeroBlock.DeviceId, iv);
-            Record2 curRecord = new Record2(zb, 0, 0);
+            Record1 rec = new Record1(Record1.ORIGINATOR_PHONE, zeroBlock.DeviceType, zeroBlock.DeviceId, iv);
+            Record2 curRecord = new Record2(rec, 0, 0);
             curRecord.Add(doapFrames);
 
-            return new NfcContents(zb, curRecord, password);
+            return new NfcContents(rec, curRecord, password);
         }
 
         private static DoapFrame[] CreateDoapFrames(List<DeviceValue> configValues)

@@ -74,7 +74,7 @@ namespace AquaMaster.App.Communication.Handshake
             {
                 // Proceed with regular flow
                 Context.CollectedFrames.AddRange(data.Contents.DoapFrames);
-                Context.CollectedBlocks.Add((int)data.Contents.BlockNumber);
+                Context.CollectedBlocks.Add(data.Contents.BlockNumber);
                 var handshakeRequest = HandshakeFrameBuilder.CreateNextBlockRequest(Context);
                 Context.Communicator.Write(handshakeRequest);
 

@@ -117,15 +117,15 @@ namespace AquaMaster.App.Communication.Logger
                 }
             }
 
-            int currentPositionTmp = 0;
+            int recordsInReply = 0;
             foreach (var frame in data.Contents.DoapFrames)
             {
                 // The first data byte of each frame is summed as progress, so every frame is
                 // expected to carry at least one byte.
-                currentPositionTmp += frame.Data[0];
+                recordsInReply += frame.Data[0];
             }
 
-            Context.UpdateProgress(currentPositionTmp);
+            Context.UpdateProgress(recordsInReply);
 
             NfcSettings._makeLongRunning();
 
