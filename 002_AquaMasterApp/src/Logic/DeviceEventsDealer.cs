@@ -87,7 +87,7 @@ namespace AquaMaster.App.Logic
                         {
                             newValueBytes = (byte[]) deviceValue.Value.Clone();
                             // Only "1" sets the bit; any other text clears it.
-                            ChangeBit(newValueBytes, changedValue.BitPosition, ((changedValue.NewValue=="1")?1:0)==1);
+                            ChangeBit(newValueBytes, changedValue.BitPosition, changedValue.NewValue=="1");
                         }
                         else
                         {

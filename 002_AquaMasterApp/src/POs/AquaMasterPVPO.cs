@@ -112,8 +112,8 @@ namespace AquaMaster.App.POs
             {
                 var newLoggerOption = new LoggerOption
                 {
-                    ServiceId = (int)logger.Logger.Retrival.SubsysIndex,
-                    LoggerRequest = (int)logger.Logger.Retrival.DataObjectIndex
+                    ServiceId = logger.Logger.Retrival.SubsysIndex,
+                    LoggerRequest = logger.Logger.Retrival.DataObjectIndex
                 };
                 // Dictionary.Add throws on a duplicate logger type.
                 _loggers.Add(loggerType.ToLower(), newLoggerOption);

@@ -36,7 +36,7 @@ namespace AquaMaster.App.Logic.Parts
         private string _deviceName;
         private bool _scanControlVisible;
         private bool _showMenuControlVisible;
-        private MvxSubscriptionToken _templateLoaded;
+        private MvxSubscriptionToken _templateLoadedToken;
 
         public GeneralPartViewModel(IMvxMessenger messenger, ICurrentDevice currentDevice)
         {
@@ -56,7 +56,7 @@ namespace AquaMaster.App.Logic.Parts
             _configValueChangedToken = _messenger.Subscribe<ConfigValueChangedEvent>(ConfigValueChanged);
             _deleteEditedConfigRequestToken =
                 _messenger.Subscribe<DeleteEditedConfigRequestEvent>(DeleteEditedConfigRequest);
-            _templateLoaded = _messenger.Subscribe<TemplateLoadedEvent>(TemplateLoaded);
+            _templateLoadedToken = _messenger.Subscribe<TemplateLoadedEvent>(TemplateLoaded);
             _configSentToken = _messenger.Subscribe<ConfigSentEvent>(ConfigSentEventAction);
             // Errors are shown on the next device arrival, not when the send completes, so the
             // message appears after the device has been read back.
