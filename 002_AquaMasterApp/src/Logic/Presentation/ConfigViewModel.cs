@@ -32,7 +32,7 @@ namespace AquaMaster.App.Logic.Presentation
         private readonly string _loadFromTemplateLabel = "Label.Config.LoadFromTemplate".Translate();
         private readonly string _saveTemplateLabel = "Label.Config.SaveAsTemplate".Translate();
         private readonly string _shareLabel = "Label.Share".Translate();
-        private AquaMaster.App.POs.AquaMasterPO _aquaMasterPo;
+        private AquaMasterPO _aquaMasterPo;
         private readonly ICurrentDevice _currentDevice;
         private readonly IDeviceRepository _deviceRepository;
         private readonly IMailService _mailService;

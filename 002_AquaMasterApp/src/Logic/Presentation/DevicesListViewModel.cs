@@ -126,10 +126,10 @@ namespace AquaMaster.App.Logic.Presentation
 
         private async void DumpFrmaes()
         {
-            var r = await DisplayAlertDialog(new DisplayMultiChoiceAlertArgs("Nfc Data", "Save to device or send via email ?", "Send via email", "Save on device"));
+            var saveOnDevice = await DisplayAlertDialog(new DisplayMultiChoiceAlertArgs("Nfc Data", "Save to device or send via email ?", "Send via email", "Save on device"));
 
             // The dialog result is true for the accept option, "Save on device".
-            if (r)
+            if (saveOnDevice)
             {
                 // File name carries the local time to the minute, e.g. NfcDump_05_03_24_14_07.txt;
                 // two dumps in the same minute share a name.
@@ -194,9 +194,9 @@ namespace AquaMaster.App.Logic.Presentation
         {
             // Read then Upsert under the same id writes the stored record back before it becomes
             // current.
-            AmDevice d = _deviceRepository.Read(id);
-            _deviceRepository.Upsert(d.CurrentDeviceInfo.Id, d);
-            _currentDevice.AssignCurrentDevice(d);
+            AmDevice device = _deviceRepository.Read(id);
+            _deviceRepository.Upsert(device.CurrentDeviceInfo.Id, device);
+            _currentDevice.AssignCurrentDevice(device);
             PopToRoot(true);
             _messenger.Publish(new HideSideDrawerEvent(this));
         }
@@ -225,9 +225,9 @@ namespace AquaMaster.App.Logic.Presentation
             ObservableCollection<AmDeviceInfo> list = new ObservableCollection<AmDeviceInfo>();
             // Case-insensitive substring match on the name, sorted by name; an empty filter
             // matches every device. A null DeviceName would throw here.
-            foreach (var l in _deviceRepository.GetAll().Where(d => d.DeviceName.ToLower().Contains(DeviceFilter.ToLower())).OrderBy(o => o.DeviceName))
+            foreach (var deviceInfo in _deviceRepository.GetAll().Where(d => d.DeviceName.ToLower().Contains(DeviceFilter.ToLower())).OrderBy(o => o.DeviceName))
             {
-                list.Add(l);
+                list.Add(deviceInfo);
             }
             // A new collection is assigned and announced instead of editing the old one, so the
             // bound view gets one change notification.

@@ -28,9 +28,9 @@ namespace AquaMaster.App.Logic.Presentation
         private readonly IMailService _mailService;
         private MvxSubscriptionToken _currentDeviceChangedToken;
         private MvxSubscriptionToken _navShareButtonClickedToken;
-        private AquaMaster.App.POs.AquaMasterPO _aquaMasterPo;
+        private AquaMasterPO _aquaMasterPo;
 
-        public AquaMaster.App.POs.AquaMasterPO AquaMasterPo
+        public AquaMasterPO AquaMasterPo
         {
             get { return _aquaMasterPo; }
             set

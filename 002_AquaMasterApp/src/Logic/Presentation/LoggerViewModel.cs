@@ -155,18 +155,18 @@ namespace AquaMaster.App.Logic.Presentation
 
         private TimeSpan GetMaximumTimespan()
         {
-            var log = _device.AmDevice.CurrentValues.FirstOrDefault(x => x.DataObjectIndex == 1 && x.SubSysIndex == TotalizerServiceId);
-            var n = _device.AmDevice.CurrentValues.FirstOrDefault(x => x.DataObjectIndex == 2 && x.SubSysIndex == TotalizerServiceId);
+            var logTimeValue = _device.AmDevice.CurrentValues.FirstOrDefault(x => x.DataObjectIndex == 1 && x.SubSysIndex == TotalizerServiceId);
+            var numberOfLogsValue = _device.AmDevice.CurrentValues.FirstOrDefault(x => x.DataObjectIndex == 2 && x.SubSysIndex == TotalizerServiceId);
 
             // With either value absent the span is zero, so the constructor clamps the start of
             // the range to the end date itself.
-            if (n == null || log == null)
+            if (numberOfLogsValue == null || logTimeValue == null)
                 return TimeSpan.Zero;
 
             // Both values are read as little-endian 16-bit integers from the first two bytes of
             // the stored value; each byte array needs at least two bytes.
-            short logTime = BitConverter.ToInt16(log.Value, 0);
-            int numberOfLogs = BitConverter.ToInt16(n.Value, 0);
+            short logTime = BitConverter.ToInt16(logTimeValue.Value, 0);
+            int numberOfLogs = BitConverter.ToInt16(numberOfLogsValue.Value, 0);
 
             // Factor applied to logTime * numberOfLogs; the span allowed is 1.6 times that
             // product.
@@ -175,7 +175,7 @@ namespace AquaMaster.App.Logic.Presentation
             // Each log unit counts as one minute: 600000000 ticks is 60 seconds. Example: logTime
             // 15, numberOfLogs 100 gives 15*100*1.6 = 2400 minutes, a range of 1 day 16 hours. The
             // product is cast to int before widening to long.
-            return new TimeSpan((int)(logTime * numberOfLogs * space) * 600000000L);
+            return new TimeSpan((int)(logTime * numberOfLogs * space) * TimeSpan.TicksPerMinute);
         }
 
         private DateTime GetLoggerMaximumDate()
@@ -192,11 +192,11 @@ namespace AquaMaster.App.Logic.Presentation
             return LoggerViewModel.GetDateTime(endDateValue);
         }
 
-        private static DateTime GetDateTime(AquaMaster.Core.AmDevice.DeviceValue startDate)
+        private static DateTime GetDateTime(AquaMaster.Core.AmDevice.DeviceValue dateValue)
         {
             // The stored value is seconds since 1970-01-01 UTC as an unsigned 32-bit number, so
             // the result is always a UTC DateTime.
-            uint unixTimeStamp = BitConverter.ToUInt32(startDate.Value, 0);
+            uint unixTimeStamp = BitConverter.ToUInt32(dateValue.Value, 0);
 
             DateTime minDate = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             minDate = minDate.AddSeconds(unixTimeStamp);
@@ -206,7 +206,7 @@ namespace AquaMaster.App.Logic.Presentation
 
         private DateTime GetLoggerMinimumDate()
         {
-            var startDateValue = _device.AmDevice.CurrentValues.FirstOrDefault(x => x.DataObjectIndex == 5 && x.SubSysIndex == 10);
+            var startDateValue = _device.AmDevice.CurrentValues.FirstOrDefault(x => x.DataObjectIndex == 5 && x.SubSysIndex == TotalizerServiceId);
 
             if (startDateValue != null)
             {
@@ -663,7 +663,7 @@ namespace AquaMaster.App.Logic.Presentation
 
         private async void ShareData()
         {
-            string approachLabel = string.Empty;
+            string row = string.Empty;
             StringBuilder generatedData = new StringBuilder();
             
             DateTime today = DateTime.Now;
@@ -699,23 +699,23 @@ namespace AquaMaster.App.Logic.Presentation
                     for (int i = 0; i < LoggerData.Series[0].Records.Count; i++)
                     {
                         today = LoggerData.Series[0].Records[i].Time;
-                        approachLabel = today.ToString("dd/MM/yyyy HH:mm:ss");
+                        row = today.ToString("dd/MM/yyyy HH:mm:ss");
                         foreach (var series in LoggerData.Series)
                         {
                             // Values are either float or double; any other boxed type fails the
                             // cast. Numbers use the UI culture, so a decimal comma can appear next
                             // to the semicolon separator.
                             if(series.Records[i].Value is Single)
-                                approachLabel += ";" + ((Single)series.Records[i].Value).ToString(System.Globalization.CultureInfo.CurrentUICulture);
+                                row += ";" + ((Single)series.Records[i].Value).ToString(CultureInfo.CurrentUICulture);
                             else
-                                approachLabel += ";" + ((double)series.Records[i].Value).ToString(System.Globalization.CultureInfo.CurrentUICulture);
+                                row += ";" + ((double)series.Records[i].Value).ToString(CultureInfo.CurrentUICulture);
                             
-                            approachLabel += ";" + series.Records[i].Units;
+                            row += ";" + series.Records[i].Units;
                         }
 
-                        approachLabel += Environment.NewLine;
+                        row += Environment.NewLine;
 
-                        generatedData.Append(approachLabel);
+                        generatedData.Append(row);
                     }
 
                     // The file name and subject use the date of the first record, or today when
@@ -840,14 +840,14 @@ namespace AquaMaster.App.Logic.Presentation
 		/// seed so every run gives the same values.
 		/// </summary>
 		public async void GenerateData() {
-			int months = 100;
+			int recordCount = 100;
 
-			var d = new LoggerData
+			var data = new LoggerData
 			{
 				Request = new LoggerRetrivalRequest(new LoggerOption() { BlockSize =1, LoggerRequest = 1, ServiceId = 1, Title="Test", TranslatedTitle = "Test"}, DateTime.MinValue, DateTime.MaxValue, new IntervalOptions() {Interval = 15, Name="Interval" })
 			};
 
-			var series = new Series(months);
+			var series = new Series(recordCount);
 			series.Name = "Test series";
 			series.Units = "some units";
 			series.Offset = 0;
@@ -858,17 +858,17 @@ namespace AquaMaster.App.Logic.Presentation
 			Random rand = new Random(10);
 			double random = rand.NextDouble() * 10;
 
-			for (int i = 0; i < months; i++) {
+			for (int i = 0; i < recordCount; i++) {
 				series.Records.Add(new Record {
 					Time = date.AddMinutes(15 * i),
 					Value = random + rand.NextDouble()
 				});
 			}
 
-			d.Series = new List<Series>(1);
-			d.Series.Add(series);
+			data.Series = new List<Series>(1);
+			data.Series.Add(series);
 
-			LoggerData = d;
+			LoggerData = data;
 		}
 
 		#endregion

@@ -24,7 +24,7 @@ namespace AquaMaster.App.Logic.Presentation
     {
         private readonly string _labelSimulateReadout = "Label.SimulateReadout".Translate();
         private readonly string _labelSharePage = "Label.Share".Translate();
-        private AquaMaster.App.POs.AquaMasterPO _aquaMasterPo;
+        private AquaMasterPO _aquaMasterPo;
         private readonly ICurrentDevice _currentDevice;
         private readonly IMailService _mailService;
         private readonly IMvxMessenger _messenger;
@@ -90,7 +90,7 @@ namespace AquaMaster.App.Logic.Presentation
             if (_aquaMasterPo != null)
             {
                 var csvFormatted = new List<string>();
-                var rightNow = System.DateTime.Now;
+                var rightNow = DateTime.Now;
 
                 // The header carries the moment of export in the phone's short date and long time
                 // format.
@@ -120,7 +120,7 @@ namespace AquaMaster.App.Logic.Presentation
                 }
 
                 // The last access date is preferred over today's date for subject and file name.
-                var now = System.DateTime.Now.ToString("yyyy-MM-dd");
+                var now = DateTime.Now.ToString("yyyy-MM-dd");
                 if (_currentDevice.AmDevice.CurrentDeviceInfo.DateLastAccess != null)
                     now = _currentDevice.AmDevice.CurrentDeviceInfo.DateLastAccess.Value.ToString("yyyy-MM-dd");
 

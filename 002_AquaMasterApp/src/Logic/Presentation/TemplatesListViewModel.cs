@@ -75,8 +75,7 @@ namespace AquaMaster.App.Logic.Presentation
             // The list is rebuilt on every appearance, so edits and deletions made on the details
             // page show up on return. Each Add raises HasAnyTemplates.
             TemplatesList.Clear();
-            var result = _templateRepository.GetAll().Select(tr => new ConfigTemplateDto {Id = tr.Id, TemplateName = tr.Name}).ToList();
-            foreach (var template in result)
+            foreach (var template in _templateRepository.GetAll().Select(tr => new ConfigTemplateDto {Id = tr.Id, TemplateName = tr.Name}).ToList())
             {
                 TemplatesList.Add(template);
             }

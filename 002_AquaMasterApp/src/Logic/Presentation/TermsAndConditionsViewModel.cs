@@ -108,7 +108,7 @@ namespace AquaMaster.App.Logic.Presentation
         private async void LoadData()
         {
             await Task.Delay(300);
-            string toc = await Task.Run(() =>
+            ToCText = await Task.Run(() =>
             {
                 Stream stream = GetType().GetTypeInfo().Assembly.GetManifestResourceStream(TaC);
                 // A missing resource or a failed read yields an empty text rather than an error,
@@ -126,7 +126,6 @@ namespace AquaMaster.App.Logic.Presentation
                     }
                 }
             });
-            ToCText = toc;
             IndicatorVisibilty = false;
             LicenseTextVisibilty = true;
         }
