@@ -12,7 +12,7 @@ namespace AquaMaster.App.Visuals.Controls
             returnType: typeof(View),
             declaringType: typeof(BindableContentView),
             defaultValue: null,
-            propertyChanged: (bindable, value, newValue) =>
+            propertyChanged: (bindable, oldValue, newValue) =>
             {
                 ((BindableContentView)bindable).Content = (View)newValue;
             });

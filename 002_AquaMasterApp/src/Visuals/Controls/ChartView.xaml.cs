@@ -176,12 +176,12 @@ namespace AquaMaster.App.Visuals.Controls
             }
         }
 
-        private void AddLegendLabel(int color, string seriesName)
+        private void AddLegendLabel(int colorIndex, string seriesName)
         {
             Legend.Children.Add(new ChartSeriesLegend()
             {
                 SeriesName = seriesName,
-                SeriesColor = _colorSheme[color]
+                SeriesColor = _colorSheme[colorIndex]
             });
         }
 

@@ -15,7 +15,7 @@ namespace AquaMaster.App.Visuals.Controls
             declaringType: typeof(DateTimeControl),
             defaultValue: null,
             defaultBindingMode: BindingMode.TwoWay,
-            propertyChanged: (bindable, value, newValue) =>
+            propertyChanged: (bindable, oldValue, newValue) =>
             {
                 ((DateTimeControl)bindable).ShowValue((DateTime?)newValue);
             });

@@ -17,7 +17,7 @@ namespace AquaMaster.App.Visuals.Controls
             declaringType: typeof(ExpandableView),
             defaultValue: null,
             defaultBindingMode: BindingMode.TwoWay,
-            propertyChanged: (bindable, value, newValue) =>
+            propertyChanged: (bindable, oldValue, newValue) =>
             {
                 ((ExpandableView)bindable).HeaderPlaceholder.Content = (View)newValue;
             });
@@ -39,7 +39,7 @@ namespace AquaMaster.App.Visuals.Controls
             declaringType: typeof(ExpandableView),
             defaultValue: null,
             defaultBindingMode: BindingMode.TwoWay,
-            propertyChanged: (bindable, value, newValue) =>
+            propertyChanged: (bindable, oldValue, newValue) =>
             {
                 ((ExpandableView)bindable).ExpanderPlaceholder.Content = (View)newValue;
             });
@@ -58,7 +58,7 @@ namespace AquaMaster.App.Visuals.Controls
             declaringType: typeof(ExpandableView),
             defaultValue: false,
             defaultBindingMode: BindingMode.TwoWay,
-            propertyChanged: (bindable, value, newValue) =>
+            propertyChanged: (bindable, oldValue, newValue) =>
             {
                 // Runs only when the value actually changes, so the default false never triggers
                 // ReleaseDataCommand. The XAML starts with OpenedImage hidden to match that

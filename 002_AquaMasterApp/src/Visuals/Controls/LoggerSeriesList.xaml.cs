@@ -37,8 +37,7 @@ namespace AquaMaster.App.Visuals.Controls
         /// </summary>
         static void LoggerSeriesUpdated(BindableObject bindable, object oldvalue, object newvalue)
         {
-            var p = (LoggerSeriesList)bindable;
-            p.Refresh();
+            ((LoggerSeriesList)bindable).Refresh();
         }
 
         public LoggerSeriesList()

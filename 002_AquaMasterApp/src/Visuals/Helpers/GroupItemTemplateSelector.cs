@@ -27,8 +27,7 @@ namespace AquaMaster.App.Visuals.Helpers {
                 if(first && !string.IsNullOrEmpty(vm.ValueText))
                 {
                     first = false;
-                    return (DataTemplate)Application.Current.Resources["GroupItemTemplateDiagnostic" +
-                        "InfoFirst"];
+                    return (DataTemplate)Application.Current.Resources["GroupItemTemplateDiagnosticInfoFirst"];
                 }
 
                 return (DataTemplate)Application.Current.Resources["GroupItemTemplateDiagnosticInfo"];
