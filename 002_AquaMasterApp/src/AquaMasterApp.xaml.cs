@@ -28,21 +28,21 @@ namespace AquaMaster.App
 		{
 			InitializeComponent ();
 			// The templates built in code go under the keys the views and selectors ask for.
-			Resources["ProcessValuesGroupTemplate"] = new DataTemplate(new r().LoadDataTemplate);
+			Resources["ProcessValuesGroupTemplate"] = new DataTemplate(new ProcessValuesGroupTemplate().LoadDataTemplate);
 			Resources["ConfigViewGroupTemplate"] = new DataTemplate(LoadEditableGroupTemplate);
 			Resources["EditConfigViewGroupTemplate"] = new DataTemplate(LoadGroupTemplate);
 			Resources["DiagItemTemplate"] = new DataTemplate(LoadDiagItemTemplate);
 			Resources["GroupItemTemplateValueOnly"] = new DataTemplate(LoadPvValueTemplate);
 			Resources["GroupItemTemplateDiagnosticInfoFirst"] = CreateSmallerValueItemTemplate();
 			Resources["GroupItemTemplateDiagnosticInfo"] = new DataTemplate(LoadSmallerValueItem);
-			Resources["TextEditTemplate"] = new DataTemplate(new i().LoadDataTemplate);
-			Resources["OptionPickerTemplate"] = new DataTemplate(new j().LoadDataTemplate);
+			Resources["TextEditTemplate"] = new DataTemplate(new TextEditTemplate().LoadDataTemplate);
+			Resources["OptionPickerTemplate"] = new DataTemplate(new OptionPickerTemplate().LoadDataTemplate);
 			Resources["DateTimeConfigItemTemplate"] = new DataTemplate(new DateTimeConfigItemTemplate().LoadDataTemplate);
 			Resources["SeriesRecordSelector"] = new SeriesRecordSelector
 			{
 				SeriesRecordv1 = new DataTemplate(LoadValueTimeCell),
-				SeriesRecordv2 = new DataTemplate(new w().LoadDataTemplate),
-				SeriesRecordv3 = new DataTemplate(new z().LoadDataTemplate)
+				SeriesRecordv2 = new DataTemplate(new SeriesRecordv2Template().LoadDataTemplate),
+				SeriesRecordv3 = new DataTemplate(new SeriesRecordv3Template().LoadDataTemplate)
 			};
 		}
 
@@ -198,7 +198,7 @@ namespace AquaMaster.App
 			return container;
 		}
 
-        private sealed partial class i
+        private sealed partial class TextEditTemplate
         {
             /// <summary>
             /// Builds one settings row: a grid holding the bordered row and, in the same cell, the
@@ -322,7 +322,7 @@ namespace AquaMaster.App
         }
 
 
-        private sealed partial class j {
+        private sealed partial class OptionPickerTemplate {
 
             /// <summary>
             /// Builds a new visual tree on every call, so no row shares views with another.
@@ -443,7 +443,7 @@ namespace AquaMaster.App
             global::AquaMaster.App.Visuals.Helpers.GroupItemRepeater __groupItemRepeater = new global::AquaMaster.App.Visuals.Helpers.GroupItemRepeater ();
             global::Xamarin.Forms.Internals.NameScope.SetNameScope (__groupItemRepeater, namescope);
             // One selector instance serves every item in this cell's repeater.
-            global::AquaMaster.App.Visuals.Helpers.GroupItemTemplateSelector group = new global::AquaMaster.App.Visuals.Helpers.GroupItemTemplateSelector ();
+            global::AquaMaster.App.Visuals.Helpers.GroupItemTemplateSelector itemTemplateSelector = new global::AquaMaster.App.Visuals.Helpers.GroupItemTemplateSelector ();
 
             __root.SetValue (global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness (0, 5, 0, 5));
             // The expand and collapse commands come from the group's binding context, which loads
@@ -461,7 +461,7 @@ namespace AquaMaster.App
             // The binding path "Items" must resolve to Item elements, because the repeater is
             // typed on Item.
             __groupItemRepeater.SetBinding (global::AquaMasterCommon.RepeaterView<AquaMaster.App.UI.Item>.ItemsSourceProperty, "Items");
-            __groupItemRepeater.SetValue (global::AquaMasterCommon.RepeaterView<AquaMaster.App.UI.Item>.ItemTemplateSelectorProperty, group);
+            __groupItemRepeater.SetValue (global::AquaMasterCommon.RepeaterView<AquaMaster.App.UI.Item>.ItemTemplateSelectorProperty, itemTemplateSelector);
             __root.SetValue (AquaMaster.App.Visuals.Controls.ExpandableView.ExpanderProperty, __groupItemRepeater);
 
             return __root;
@@ -503,24 +503,24 @@ namespace AquaMaster.App
                 label.SetBinding(Label.TextProperty, new Binding("Title"));
                 borderedAbsoluteLayout.Children.Add(label);
 
-                Label label1 = new Label();
-                label1.SetValue(AbsoluteLayout.LayoutBoundsProperty, new Rectangle(0.1, 0.9, -1, -1));
-                label1.SetValue(AbsoluteLayout.LayoutFlagsProperty, AbsoluteLayoutFlags.PositionProportional);
+                Label valueLabel = new Label();
+                valueLabel.SetValue(AbsoluteLayout.LayoutBoundsProperty, new Rectangle(0.1, 0.9, -1, -1));
+                valueLabel.SetValue(AbsoluteLayout.LayoutFlagsProperty, AbsoluteLayoutFlags.PositionProportional);
                 // "Emc" is applied here to IsEditMode, while the editor, save and undo icons bind
                 // IsEditMode directly. The two groups are meant to be shown one at a time, so both
                 // must use the same flag.
-                label1.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEditMode", converter: (IValueConverter)GetResource("Emc")));
-                label1.Style = (Style)GetResource("SmallBlueValueStyle");
-                label1.SetBinding(Label.TextProperty, new Binding("ValueText", converter: (IValueConverter)GetResource("DateTimeHexToStringConverter")));
-                borderedAbsoluteLayout.Children.Add(label1);
+                valueLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEditMode", converter: (IValueConverter)GetResource("Emc")));
+                valueLabel.Style = (Style)GetResource("SmallBlueValueStyle");
+                valueLabel.SetBinding(Label.TextProperty, new Binding("ValueText", converter: (IValueConverter)GetResource("DateTimeHexToStringConverter")));
+                borderedAbsoluteLayout.Children.Add(valueLabel);
 
-                Label label2 = new Label();
-                label2.SetValue(AbsoluteLayout.LayoutBoundsProperty, new Rectangle(0.5, 0.9, -1, -1));
-                label2.SetValue(AbsoluteLayout.LayoutFlagsProperty, AbsoluteLayoutFlags.PositionProportional);
-                label2.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEditMode", converter: (IValueConverter)GetResource("Emc")));
-                label2.Style = (Style)GetResource("SmallRedValueStyle");
-                label2.SetBinding(Label.TextProperty, new Binding("EditedValueText", converter: (IValueConverter)GetResource("DateTimeHexToStringConverter")));
-                borderedAbsoluteLayout.Children.Add(label2);
+                Label editedValueLabel = new Label();
+                editedValueLabel.SetValue(AbsoluteLayout.LayoutBoundsProperty, new Rectangle(0.5, 0.9, -1, -1));
+                editedValueLabel.SetValue(AbsoluteLayout.LayoutFlagsProperty, AbsoluteLayoutFlags.PositionProportional);
+                editedValueLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEditMode", converter: (IValueConverter)GetResource("Emc")));
+                editedValueLabel.Style = (Style)GetResource("SmallRedValueStyle");
+                editedValueLabel.SetBinding(Label.TextProperty, new Binding("EditedValueText", converter: (IValueConverter)GetResource("DateTimeHexToStringConverter")));
+                borderedAbsoluteLayout.Children.Add(editedValueLabel);
 
                 DateTimeControl dateTimeControl = new DateTimeControl();
                 // With AbsoluteLayoutFlags.All, all four numbers are fractions of the row: the
@@ -553,34 +553,34 @@ namespace AquaMaster.App
                 nativeImage.GestureRecognizers.Add(tapGestureRecognizer);
                 stackLayout.Children.Add(nativeImage);
 
-                NativeImage nativeImage1 = new NativeImage();
-                nativeImage1.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEditMode"));
-                nativeImage1.SetValue(Image.SourceProperty, (ImageSource)"ic_save.png");
-                TapGestureRecognizer tapGestureRecognizer1 = new TapGestureRecognizer();
-                tapGestureRecognizer1.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("SaveEditConfigValueCommand"));
-                tapGestureRecognizer1.NumberOfTapsRequired = 1;
-                nativeImage1.GestureRecognizers.Add(tapGestureRecognizer1);
-                stackLayout.Children.Add(nativeImage1);
+                NativeImage saveImage = new NativeImage();
+                saveImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEditMode"));
+                saveImage.SetValue(Image.SourceProperty, (ImageSource)"ic_save.png");
+                TapGestureRecognizer saveTap = new TapGestureRecognizer();
+                saveTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("SaveEditConfigValueCommand"));
+                saveTap.NumberOfTapsRequired = 1;
+                saveImage.GestureRecognizers.Add(saveTap);
+                stackLayout.Children.Add(saveImage);
 
-                NativeImage nativeImage2 = new NativeImage();
+                NativeImage deleteImage = new NativeImage();
                 // The clear icon is tied to the pending value through "Sne", not to edit mode, so
                 // it can show whether or not the row is being edited.
-                nativeImage2.SetBinding(VisualElement.IsVisibleProperty, new Binding("EditedValueText", converter: (IValueConverter)GetResource("Sne")));
-                nativeImage2.SetValue(Image.SourceProperty, (ImageSource)"ic_delete.png");
-                TapGestureRecognizer tapGestureRecognizer2 = new TapGestureRecognizer();
-                tapGestureRecognizer2.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("ClearEditConfigValueCommand"));
-                tapGestureRecognizer2.NumberOfTapsRequired = 1;
-                nativeImage2.GestureRecognizers.Add(tapGestureRecognizer2);
-                stackLayout.Children.Add(nativeImage2);
+                deleteImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("EditedValueText", converter: (IValueConverter)GetResource("Sne")));
+                deleteImage.SetValue(Image.SourceProperty, (ImageSource)"ic_delete.png");
+                TapGestureRecognizer deleteTap = new TapGestureRecognizer();
+                deleteTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("ClearEditConfigValueCommand"));
+                deleteTap.NumberOfTapsRequired = 1;
+                deleteImage.GestureRecognizers.Add(deleteTap);
+                stackLayout.Children.Add(deleteImage);
 
-                NativeImage nativeImage3 = new NativeImage();
-                nativeImage3.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEditMode"));
-                nativeImage3.SetValue(Image.SourceProperty, (ImageSource)"ic_undo.png");
-                TapGestureRecognizer tapGestureRecognizer3 = new TapGestureRecognizer();
-                tapGestureRecognizer3.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("CancelEditConfigValueCommand"));
-                tapGestureRecognizer3.NumberOfTapsRequired = 1;
-                nativeImage3.GestureRecognizers.Add(tapGestureRecognizer3);
-                stackLayout.Children.Add(nativeImage3);
+                NativeImage undoImage = new NativeImage();
+                undoImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEditMode"));
+                undoImage.SetValue(Image.SourceProperty, (ImageSource)"ic_undo.png");
+                TapGestureRecognizer undoTap = new TapGestureRecognizer();
+                undoTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("CancelEditConfigValueCommand"));
+                undoTap.NumberOfTapsRequired = 1;
+                undoImage.GestureRecognizers.Add(undoTap);
+                stackLayout.Children.Add(undoImage);
 
                 borderedAbsoluteLayout.Children.Add(stackLayout);
                 return borderedAbsoluteLayout;
@@ -630,7 +630,7 @@ namespace AquaMaster.App
             return expandableView;
         }
 
-        private sealed partial class r
+        private sealed partial class ProcessValuesGroupTemplate
         {
             /// <summary>
             /// Builds a fresh view tree on each call, so every instance gets its own controls,
@@ -687,7 +687,7 @@ namespace AquaMaster.App
                 loggerButton.SetValue(ImageButton.OrientationProperty, ImageOrientation.ImageToLeft);
                 // ProvideValue is called with a null service provider, so the text is resolved
                 // once at build time and is not refreshed if the language changes later.
-                loggerButton.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "Label.Common.Logger" }).ProvideValue(null);
+                loggerButton.Text = new TranslateExtension { Text = "Label.Common.Logger" }.ProvideValue(null);
                 // The image is set through the Core ImageButton source property, while text, tint
                 // and orientation go through the local ImageButton.
                 loggerButton.SetValue(AquaMaster.Core.Controls.ImageButton.SourceProperty, (ImageSource)chartSource);
@@ -794,7 +794,7 @@ namespace AquaMaster.App
             return new ViewCell { View = grid };
         }
 
-		private sealed partial class w
+		private sealed partial class SeriesRecordv2Template
 		{
 			/// <summary>
 			/// The parents the template is built in: the application, which holds the styles.
@@ -880,7 +880,7 @@ namespace AquaMaster.App
 			}
 		}
 
-        private sealed partial class z
+        private sealed partial class SeriesRecordv3Template
         {
             /// <summary>
             /// Builds the row cell: a 2x4 grid where column 0 stacks date over time and columns 1
@@ -933,8 +933,8 @@ namespace AquaMaster.App
             grid.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsAvailableAndWithValue"));
             // The one-unit bottom margin lets the outer grid's border colour show beneath the row,
             // drawing a one-pixel separator line.
-            Grid grid2 = new Grid { Margin = new Thickness(0,0,0,1) };
-            AbsoluteLayout r = new AbsoluteLayout { BackgroundColor = (Color)Resources["FrameBackgroundColor"],HeightRequest = (double) Resources["RepeaterItemSmallerHeightDisplay"] };
+            Grid contentGrid = new Grid { Margin = new Thickness(0,0,0,1) };
+            AbsoluteLayout itemLayout = new AbsoluteLayout { BackgroundColor = (Color)Resources["FrameBackgroundColor"],HeightRequest = (double) Resources["RepeaterItemSmallerHeightDisplay"] };
 
             {
                 Label label = new Label
@@ -947,16 +947,16 @@ namespace AquaMaster.App
                 AbsoluteLayout.SetLayoutBounds(label, new Rectangle(.5, .5, .8, .5));
                 AbsoluteLayout.SetLayoutFlags(label, AbsoluteLayoutFlags.All);
                 label.SetBinding(Label.TextProperty, new Binding("Title"));
-                r.Children.Add(label);
+                itemLayout.Children.Add(label);
                 NativeImage nimg = new NativeImage();
                 // The icon sits at the right edge, a tenth of the width wide, vertically centred,
                 // so it does not overlap the title.
                 AbsoluteLayout.SetLayoutBounds(nimg, new Rectangle(.9, .5, .1, .5));
                 AbsoluteLayout.SetLayoutFlags(nimg, AbsoluteLayoutFlags.All);
                 nimg.SetBinding(Image.SourceProperty, new Binding("ValueText", converter: (IValueConverter)Resources["Isvc"]));
-                r.Children.Add(nimg);
-                grid2.Children.Add(r);
-                grid.Children.Add(grid2);
+                itemLayout.Children.Add(nimg);
+                contentGrid.Children.Add(itemLayout);
+                grid.Children.Add(contentGrid);
                 return grid;
             }
         }
